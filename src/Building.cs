@@ -609,7 +609,7 @@ public class Building : MonoBehaviour
     private void CheckGuide()
     {
         if (!GameData.IsSecondNodeGuideFinished() && GameData.IsFirstNodeGuideFinished()
-            && GameController.CurState == GameController.State.Normal && !UIGuideManager.IsGuiding)     //第2階段新手引導
+            && GameController.CurState == GameState.Playing && !UIGuideManager.IsGuiding)     //第2階段新手引導
         {
             CharacterStatus status = Singleton<CharacterStatus>.Instance;
             // Only triggers once some fury has built up but the bar is not full.
@@ -624,7 +624,7 @@ public class Building : MonoBehaviour
     private void TriggerGuide()
     {
         if (!GameData.IsSecondNodeGuideFinished() && GameData.IsFirstNodeGuideFinished()
-            && GameController.CurState == GameController.State.Normal && !UIGuideManager.IsGuiding && !Singleton<CharacterStatus>.Instance.IsFury)     //第2階段新手引導
+            && GameController.CurState == GameState.Playing && !UIGuideManager.IsGuiding && !Singleton<CharacterStatus>.Instance.IsFury)     //第2階段新手引導
         {
             Singleton<CharacterStatus>.Instance.UpdateFp(100);
             Singleton<UIGuideManager>.Instance.StartSecondNodeGuide();

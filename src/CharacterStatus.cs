@@ -376,7 +376,7 @@ public class CharacterStatus : Singleton<CharacterStatus>
     public void UpdateDamage(float damageForExp)
     {
         if (!GameData.IsFifthNodeGuideFinished() && !GameController.IsStageMode &&
-            GameController.CurState == GameState.InGame && UIMission.Instance.IsFolded
+            GameController.CurState == GameState.Playing && UIMission.Instance.IsFolded
             && !IsFury)
         {
             UIGuideManager.Instance.StartFifthNodeGuide();

@@ -39,6 +39,11 @@ public class GameController : Singleton<GameController>
 	
 	public static readonly string[] monsterName = new string[]{ "King Kang", "Godzzila", "Phantom", "Frostina" };
 	
+	public static class Chapter
+	{
+		public const int ForestRocky = (int)ConstDefine.Monster.Robort, Glacier = (int)ConstDefine.Monster.Floor;
+	}
+	
 	public static readonly int[] levelExp = new int[]{
 		0,
 		200,

@@ -465,9 +465,9 @@ public class TileManager : Singleton<TileManager>
             {
                 countTime = 0f;
                 UpdateTile();
-                // A new radar target is requested only in Normal state when none exists; in stage
+                // A new radar target is requested only while a round is played and none exists; in stage
                 // mode, only while stage targets remain.
-                if ((GameController.CurState == GameState.Normal) && !Singleton<UIRadar>.Instance.IsThereTarget)
+                if ((GameController.CurState == GameState.Playing) && !Singleton<UIRadar>.Instance.IsThereTarget)
                 {
                     if (GameController.IsStageMode)
                     {

@@ -227,7 +227,7 @@ public class UIMission : Singleton<UIMission> {
         canGuideStart = true;
         if (GameController.IsStageMode &&
             StageManager.Instance.Current == 10 && !GameData.GetGuideFinished(15) &&
-            !UIGuideManager.IsGuiding && GameController.CurState == BaseObj.OBJ_STATE.idle &&
+            !UIGuideManager.IsGuiding && GameController.CurState == GameState.Playing &&
             !CharacterStatus.Instance.IsFury && UIGuideManager.Instance) {
             UIGuideManager.Instance.StartNinthNodeGuide();
         }

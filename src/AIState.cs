@@ -1,0 +1,5 @@
+public enum AIState
+{
+	Walking,
+	Shooting
+}

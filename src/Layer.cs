@@ -1,0 +1,4 @@
+public enum Layer
+{
+	VEHICLE = 11
+}

@@ -1,0 +1,6 @@
+public enum PlayerState
+{
+	Idle,
+	Walking,
+	Attacking
+}

@@ -1,0 +1,38 @@
+using System.Collections.Generic;
+using System.Globalization;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class DataTests
+	{
+		public DataTests() { CultureInfo.CurrentCulture = CultureInfo.InvariantCulture; }
+
+		[Fact]
+		public void BuildingTableLoadsFromResourcesByName()
+		{
+			Dictionary<string, BuildingInfo> table = DataReader.LoadTable<BuildingInfo>("Data/Building");
+			Assert.True(table.ContainsKey("Car"));
+			Assert.True(table["gaolou1"].hp > 0);
+		}
+
+		[Fact]
+		public void RowsWithTheWrongCellCountAreDroppedAndBlankCellsKeepTheDefault()
+		{
+			Resources.Register("Test/Buildings", new TextAsset { text = "name,hp,value,cashDrop,fury,wantedLv,special\nA,10,1,0.5,2,1,x\nB,10,1\nC,,1,0.5,2,1,\n" });
+			Dictionary<string, BuildingInfo> table = DataReader.LoadTable<BuildingInfo>("Test/Buildings");
+			Assert.Equal(new[] { "A", "C" }, new List<string>(table.Keys).ToArray());
+			Assert.Equal(0.5f, table["A"].cashDrop);
+			Assert.Equal(0f, table["C"].hp);
+		}
+
+		[Fact]
+		public void StageTableIsKeyedByStageNumber()
+		{
+			Dictionary<int, StageInfo> stages = DataReader.LoadTable<int, StageInfo>("Data/Stage");
+			Assert.Equal(60, stages.Count);
+			Assert.Equal(0, stages[1].unlockStar);
+		}
+	}
+}
