@@ -13,6 +13,9 @@ static class Program
 	{
 		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
 		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+		string seed = Environment.GetEnvironmentVariable("GAME_SEED");
+		if (!string.IsNullOrEmpty(seed))
+			UnityEngine.Random.InitState(int.Parse(seed));
 		MainScene.Load();
 		EngineLoop.Step(Frame);
 		string line;

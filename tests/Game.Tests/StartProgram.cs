@@ -5,10 +5,13 @@ using System.IO;
 namespace Game.Tests
 {
 	// Runs the start program in its own process with a command script and gives what it printed.
-	// Each run keeps its saved progress in its own file, kept between runs of the same save.
+	// Each run keeps its saved progress in its own file, kept between runs of the same save, and
+	// the same seed, so that the city and the traffic come out the same every run.
 	public sealed class StartProgram
 	{
 		public readonly string PrefsPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N") + ".txt");
+
+		public int Seed = 1;
 
 		public string Run(params string[] commands)
 		{
@@ -25,6 +28,7 @@ namespace Game.Tests
 				UseShellExecute = false,
 			};
 			info.Environment["GAME_PREFS_PATH"] = PrefsPath;
+			info.Environment["GAME_SEED"] = Seed.ToString();
 			using (Process p = Process.Start(info))
 			{
 				p.StandardInput.Write(string.Join("\n", commands) + "\n");
