@@ -17,6 +17,11 @@ public class UIRadar : Singleton<UIRadar>
 
 	public bool IsThereTarget { get; private set; }
 
+	/// <summary>
+	/// Where the current stage target lay from the monster when it was first chosen. TileManager
+	/// reads it once StageManager.IsFirstGenerated is false, that is when a target whose tile was
+	/// unloaded is chosen again: the new one is sought within 30 degrees of it.
+	/// </summary>
 	public Vector2 initDirection = new Vector2(0f, 1f);
 
 	private List<Vector3> hospitals = new List<Vector3>();
@@ -24,21 +29,12 @@ public class UIRadar : Singleton<UIRadar>
 	private List<Transform> police = new List<Transform>();
 
 	/// <summary>
-	/// Round start: forgets the last round, takes the monster's heading as the direction stage
-	/// targets are sought in, and raises notices for the hospitals and nukes already built.
+	/// Round start: forgets the last round and raises notices for the hospitals and nukes already
+	/// built.
 	/// </summary>
 	public void Init()
 	{
 		Clear();
-		PlayerController player = Singleton<PlayerController>.Instance;
-		if (player != null && player.character != null)
-		{
-			Vector2 dir = player.character.forward.ToVector2xz();
-			if (dir.sqrMagnitude > 0.0001f)
-			{
-				initDirection = dir.normalized;
-			}
-		}
 		IsInit = true;
 		Singleton<TileManager>.Instance.InitHospitalAndNuke();
 		Recover();
@@ -69,21 +65,42 @@ public class UIRadar : Singleton<UIRadar>
 	}
 
 	/// <summary>
-	/// Shows the radar's state again, e.g. when the play screen comes back from the coin shop.
+	/// Shows the radar's state again, e.g. when the play screen comes back from the coin shop. The
+	/// label stays blank between rounds.
 	/// </summary>
 	public void Recover()
 	{
 		NGUITools.SetActive(targetMarker, IsThereTarget);
 		NGUITools.SetActive(policeWarning, police.Count > 0);
-		if (radarLabel != null)
+		if (radarLabel != null && !IsInit)
 		{
-			radarLabel.text = (IsThereTarget ? "Target" : "No target") + "  H" + hospitals.Count + " N" + nukes.Count + " P" + police.Count;
+			radarLabel.text = "";
+		}
+		else if (radarLabel != null)
+		{
+			string target = "No target";
+			if (IsThereTarget)
+			{
+				Vector3 t = Singleton<TileManager>.Instance.curTargetPosition;
+				target = "Target at (" + Mathf.RoundToInt(t.x) + ", " + Mathf.RoundToInt(t.z) + ")";
+			}
+			radarLabel.text = target + "  hospitals " + hospitals.Count + ", nukes " + nukes.Count + ", police " + police.Count;
 		}
 	}
 
 	public void GenTarget()
 	{
-		IsThereTarget = Singleton<TileManager>.Instance.GenTarget();
+		TileManager tiles = Singleton<TileManager>.Instance;
+		IsThereTarget = tiles.GenTarget();
+		if (IsThereTarget && GameController.IsStageMode && StageManager.IsFirstGenerated)
+		{
+			StageManager.IsFirstGenerated = false;
+			Vector2 dir = (tiles.curTargetPosition - Singleton<PlayerController>.Instance.character.position).ToVector2xz();
+			if (dir.sqrMagnitude > 0.0001f)
+			{
+				initDirection = dir.normalized;
+			}
+		}
 		Recover();
 	}
 
