@@ -208,6 +208,8 @@ public static partial class MainScene
 		}
 		manager.guideTaps[6].delayTime = 1f;
 		manager.guideTaps[7].delayTime = 1f;
+		// Step 9's own button leaves the upgrade screen for the stage list.
+		EventDelegate.Add(manager.guideTaps[9].target[0].GetComponent<UIButton>().onClick, ui.StageGuide);
 		manager.guideTaps[10].isWaitForTap = true;
 	}
 

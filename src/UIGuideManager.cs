@@ -5,7 +5,8 @@ using UnityEngine;
 /// shows one step at a time and starts each node at its first step unless GameData has the node's
 /// last step saved. Nodes: first 0-4 (the first round), second 5 (fury), third 6-9 (game over,
 /// monster store, upgrade, back to the stages), fourth 10 (police close-up), fifth 11 (endless),
-/// ninth 15 (stage 10 mission panel). Steps 12-14 have no starter in the game code.
+/// ninth 15 (stage 10 mission panel). Nothing in the game starts steps 12-14, so
+/// GameData.IsAllGuideFinished never holds and DestroyGuide is not reached.
 /// </summary>
 public class UIGuideManager : Singleton<UIGuideManager>
 {
@@ -134,11 +135,6 @@ public class UIGuideManager : Singleton<UIGuideManager>
 			{
 				guideTaps[i].onStarted += delegate { started[step] = true; };
 			}
-		}
-		// The last step of the third node leaves the upgrade screen for the stage list.
-		if (guideTaps.Length > 9 && guideTaps[9] != null)
-		{
-			guideTaps[9].onFinished += delegate { Singleton<UIMain>.Instance.StageGuide(); };
 		}
 	}
 
