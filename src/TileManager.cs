@@ -341,9 +341,6 @@ public class TileManager : Singleton<TileManager>
         TileCoroutineManager = GetComponent<MovementEffects.Timing>();
 
         buildingManager = BuildingPool.Instance;
-        // Uses tileOffset and tileUpdateDistance before they are set, so both are 0 here. Only the
-        // rect's size matters: Init recentres it.
-        centerRect = new Rect(-tileOffset, -tileOffset, tileUpdateDistance, tileUpdateDistance);
 
         numBuildingPrefab[(int)Faction.GaoLou] = gaolouPrefab.Length;
         numBuildingPrefab[(int)Faction.Radiation] = gongyuPrefab.Length;
@@ -392,6 +389,7 @@ public class TileManager : Singleton<TileManager>
             turretTrans = turretGo.transform;
             turretGo.SetActive(false);
         }
+        centerRect = new Rect(-tileOffset, -tileOffset, tileUpdateDistance, tileUpdateDistance);
         specCount = specPrefab.Length;
         Init();
     }
