@@ -74,8 +74,7 @@ public class MusicManager : Singleton<MusicManager>
         if (!GameData.GetMusic()) {
             return;
         }
-        // Play takes its scale from the sound volume, while SetVolume uses the music volume.
-        SetVolumeScale(GameData.GetSoundVolume());
+        SetVolumeScale(GameData.GetMusicVolume());
 
         if (mAudioSource == null) {
             InitSource();
@@ -103,7 +102,7 @@ public class MusicManager : Singleton<MusicManager>
         if (!GameData.GetMusic() || mAudioSource == null) {
             return;
         }
-        // Resume restarts through Play, so the volume is reset from the sound volume setting.
+        // Resume restarts through Play, so the volume is reset from the music volume setting.
         isPause = false;
 
         this.Play();
