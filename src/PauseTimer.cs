@@ -1,6 +1,7 @@
 using UnityEngine;
 
-// The paused time of a round, on real time because a pause sets the time scale to 0.
+// The paused time of a round, on the scaled time that UIStatus counts the round's time on: a pause
+// that sets the time scale to 0 adds nothing, as the round's time stood still too.
 public static class PauseTimer
 {
 	static float startTime;
@@ -9,12 +10,12 @@ public static class PauseTimer
 
 	public static void StartTimer()
 	{
-		startTime = Time.realtimeSinceStartup;
+		startTime = Time.time;
 	}
 
 	public static void EndTimer()
 	{
-		ElapsedTime += Time.realtimeSinceStartup - startTime;
+		ElapsedTime += Time.time - startTime;
 	}
 
 	public static void ResetTimer()
