@@ -234,7 +234,7 @@ public class UIGuideTap : MonoBehaviour
 		AutoUnregisterEvent();
 		if (isTiming)
 		{
-			PauseTimer.StartTimer();
+			PauseTimer.EndTimer();
 		}
 
         if (onFinished != null)
