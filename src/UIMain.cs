@@ -1215,8 +1215,7 @@ public class UIMain : Singleton<UIMain>
 	}
 	
 	/// <summary>
-	/// Pops Sale and then animates back to the state now on top. In the Monster case there is a
-	/// second Pop in the finish callback.
+	/// Pops Sale and then animates back to the state now on top.
 	/// </summary>
 	void OnClickSaleReturnButton(GameObject go)
 	{
@@ -1259,7 +1258,6 @@ public class UIMain : Singleton<UIMain>
 						Singleton<UIViewportSelection>.Instance.Init(true);
 						Platform.ShowFeatureView();
 					}, delegate() {
-						UIManager.Pop();
 						GameController.EnableEscape(true);
 					});
 				});
