@@ -169,9 +169,9 @@ const float shootInterval = 4f;
 							// Each case fires once the vehicle is within turnOffset of the next
 							// tile's centre along its direction of travel.
 							case Direction.FORWARD: if (mTrans.position.z < curTile.position.z + turnOffset) UpdateDirection(playerPos); break;
-							case Direction.LEFT: if (mTrans.position.x > curTile.position.x - turnOffset) UpdateDirection(playerPos); break;
+							case Direction.LEFT: if (mTrans.position.x < curTile.position.x + turnOffset) UpdateDirection(playerPos); break;
 							case Direction.BACKWARD: if (mTrans.position.z > curTile.position.z - turnOffset) UpdateDirection(playerPos); break;
-							case Direction.RIGHT: if (mTrans.position.x < curTile.position.x + turnOffset) UpdateDirection(playerPos); break;
+							case Direction.RIGHT: if (mTrans.position.x > curTile.position.x - turnOffset) UpdateDirection(playerPos); break;
 						}
 					}
 				}

@@ -35,9 +35,9 @@ public class NonHostileVehicle : Vehicle
 				if (curTile != null) {
 					switch (curDirection) {
 						case Direction.FORWARD: if (mTrans.position.z < curTile.position.z + turnOffset) UpdateDirection(); break;
-						case Direction.LEFT: if (mTrans.position.x > curTile.position.x - turnOffset) UpdateDirection(); break;
+						case Direction.LEFT: if (mTrans.position.x < curTile.position.x + turnOffset) UpdateDirection(); break;
 						case Direction.BACKWARD: if (mTrans.position.z > curTile.position.z - turnOffset) UpdateDirection(); break;
-						case Direction.RIGHT: if (mTrans.position.x < curTile.position.x + turnOffset) UpdateDirection(); break;
+						case Direction.RIGHT: if (mTrans.position.x > curTile.position.x - turnOffset) UpdateDirection(); break;
 					}
 				}
 			} else {
