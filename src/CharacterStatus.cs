@@ -301,17 +301,17 @@ public class CharacterStatus : Singleton<CharacterStatus>
 
     private void Update()
     {
-        if(current == (int)ConstDefine.Monster.Land && !GameController.IsPaused) {
+        if(!GameController.IsPaused) {
             // After the one death-saving survival is used, "Vit Lv21" restores it after 180
             // seconds of unpaused time.
-            if (SkillManager.IsSkillUnlocked("Vit Lv21") && !isUnyielding) {
+            if (current == (int)ConstDefine.Monster.Land && SkillManager.IsSkillUnlocked("Vit Lv21") && !isUnyielding) {
                 unyieldingCountTime += Time.deltaTime;
                 if (unyieldingCountTime > unyieldingMaxTime) {
                     isUnyielding = true;
                     unyieldingCountTime = 0;
                 }
             }
-            if (SkillManager.IsSkillUnlocked("Vit Lv10")) {
+            if (current == (int)ConstDefine.Monster.Floor && SkillManager.IsSkillUnlocked("Vit Lv10")) {
                 autoRecoverHpCountTime += Time.deltaTime;
                 if (autoRecoverHpCountTime > autoRecoverHpMaxTime) {
                     autoRecoverHpCountTime = 0;
