@@ -110,7 +110,7 @@ public class UIAchievementTiming : Singleton<UIAchievementTiming>
 	
 	private static void AddLimitedTime()
 	{
-		UIAchievementTiming.limitedTime += 864000000000L;
+		UIAchievementTiming.limitedTime += ((System.DateTime.Now.Ticks - UIAchievementTiming.limitedTime) / 864000000000L + 1) * 864000000000L;
 		PreviewLabs.PlayerPrefs.SetLong(LIMITED_TIME, UIAchievementTiming.limitedTime);
 	}
 	

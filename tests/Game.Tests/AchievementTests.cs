@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using PreviewLabs;
 using Xunit;
 
@@ -30,6 +31,33 @@ namespace Game.Tests
 				Assert.Equal(expected[j], GameData.achievementProgress[1][j].No);
 				Assert.Equal(expected[j], PlayerPrefs.GetInt("acheNo_1_" + j, -1));
 			}
+		}
+
+		[Fact]
+		public void AfterDaysAwayTheDailyAchievementsResetOnceAndNotAgainAtTheNextLaunchThatDay()
+		{
+			StartProgram start = new StartProgram();
+			string save = "sled\tTrue\nisFirstAchieve\tFalse\nachieveTime\t" + DateTime.Now.AddDays(-5).Ticks + "\n";
+			for (int i = 0; i < 16; i++)
+				save += "gdfd_" + i + "\tTrue\n";
+			for (int j = 0; j < 10; j++)
+				save += "achePg_0_" + j + "\t1\nacheClam_0_" + j + "\tTrue\n";
+			File.WriteAllText(start.PrefsPath, save);
+			string[] look = { "wait 3", "tap achievementButton", "wait 3", "show", "quit" };
+
+			string first = start.Run(look);
+			// The five daily ones of King Kang's ten are open to claim again.
+			Assert.Equal(5, Regex.Matches(first, "claimLabel\\d = CLAIMED").Count);
+			Assert.Equal(5, Regex.Matches(first, "claimLabel\\d = CLAIM\n").Count);
+
+			// They are finished and claimed again the same day.
+			string saved = File.ReadAllText(start.PrefsPath);
+			saved = Regex.Replace(saved, "(achePg_0_\\d)\t0\n", "$1\t1\n");
+			saved = Regex.Replace(saved, "(acheClam_0_\\d)\tFalse\n", "$1\tTrue\n");
+			File.WriteAllText(start.PrefsPath, saved);
+
+			string second = start.Run(look);
+			Assert.Equal(10, Regex.Matches(second, "claimLabel\\d = CLAIMED").Count);
 		}
 	}
 }
