@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
 using PreviewLabs;
 using Xunit;
 
@@ -25,6 +26,7 @@ namespace Game.Tests
 			GameData.SaveData();
 
 			// Memory goes back to what a new process starts with, and the file is loaded again.
+			typeof(GameData).GetField("isInit", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 			GameData.level[2] = 1;
 			GameData.exp[2] = 0;
 			GameData.sp[2] = 1;
