@@ -1,13 +1,11 @@
 /// <summary>
-/// When the offer window pops up by itself: from the second launch on, once the tutorial has
-/// passed the monster store (third guide node), at most once a launch, at the first occasion
-/// UIMain asks about (launch, back home, monster store, end of a stage). Never once the offer
-/// has ended, since UIMain then has no sale window left.
+/// When the offer window pops up by itself. UIMain's loading calls AddSalePop once a launch
+/// (unless the daily bonus takes the start), which sets up one pop from the second launch on; the
+/// first occasion UIMain then asks about (the start itself, back home, the monster store, the end
+/// of a stage) takes it. Never once the offer has ended, since UIMain then has no sale window left.
 /// </summary>
 public class UISalePop
 {
-	const string LAUNCH_COUNT = "slLnch";
-
 	static UISalePop instance;
 
 	public static UISalePop Instance
@@ -20,28 +18,18 @@ public class UISalePop
 		}
 	}
 
-	bool isCounted;
-	int launchCount;
-	bool isPopped;
+	bool isPending;
 
-	/// <summary>
-	/// Counts this launch (UIMain's loading calls it once).
-	/// </summary>
 	public void AddSalePop()
 	{
-		if (isCounted)
-			return;
-		isCounted = true;
-		launchCount = PreviewLabs.PlayerPrefs.GetInt(LAUNCH_COUNT, 0) + 1;
-		PreviewLabs.PlayerPrefs.SetInt(LAUNCH_COUNT, launchCount);
-		GameData.SaveData();
+		isPending = !GameData.IsFirstLogin;
 	}
 
 	bool Pop()
 	{
-		if (GameData.IsSaleEnd || isPopped || launchCount < 2 || !GameData.IsThirdNodeGuideFinished())
+		if (!isPending || GameData.IsSaleEnd)
 			return false;
-		isPopped = true;
+		isPending = false;
 		return true;
 	}
 
@@ -60,17 +48,13 @@ public class UISalePop
 		return Pop();
 	}
 
-	/// <summary>
-	/// Not while the rating prompt is due: it takes the game-over screen, and UIMain opens the
-	/// sale only over GameOver.
-	/// </summary>
 	public bool IsPopOnStageSuccess()
 	{
-		return GameData.IsRated && Pop();
+		return Pop();
 	}
 
 	public bool IsPopOnStageFail()
 	{
-		return GameData.IsRated && Pop();
+		return Pop();
 	}
 }

@@ -1,0 +1,86 @@
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The screens, in the start from a saved game whose tutorial is done, so that it opens on the
+	// home screen.
+	public class ScreenTests
+	{
+		static StartProgram Home(string save = "")
+		{
+			StartProgram start = new StartProgram();
+			for (int i = 0; i < 16; i++)
+				save += "gdfd_" + i + "\tTrue\n";
+			File.WriteAllText(start.PrefsPath, save);
+			return start;
+		}
+
+		// The UI states that `show` printed, in order.
+		static string States(string output)
+		{
+			return string.Join(",", Regex.Matches(output, @"^ui: (\w+ \(\d+) open\)", RegexOptions.Multiline).Select(m => m.Groups[1].Value.Replace(" (", "/")));
+		}
+
+		[Fact]
+		public void EachHomeButtonOpensItsScreenAndItsReturnButtonClosesIt()
+		{
+			string output = Home().Run("wait 3", "show",
+				"tap stageModeButton", "wait 2", "show", "tap stageReturnButton", "wait 2", "show",
+				"tap monsterButton", "wait 2", "show", "tap monsterReturnButton", "wait 2", "show",
+				"tap achievementButton", "wait 2", "show", "tap statisticButton", "wait 1", "show",
+				"tap statisticReturnButton", "wait 1", "show", "tap achievementReturnButton", "wait 2", "show",
+				"tap homeSettingButton", "wait 1", "show", "tap settingReturnButton", "wait 1", "show",
+				"tap homeCoinButton", "wait 2", "show", "tap coinReturnButton", "wait 2", "show", "quit");
+			Assert.Equal("Home/1,Stage/2,Home/1,Monster/2,Home/1,Achievement/2,Statistic/3,Achievement/2,Home/1,Setting/2,Home/1,Coin/2,Home/1", States(output));
+			Assert.Contains("stageWindow/list/item0/ST = 1", output);
+			Assert.Contains("monsterWindow/nameLabel = KING KANG", output);
+			Assert.Contains("achievementWindow/description2 = Destory 25 buildings in 1 round.", output);
+			Assert.Contains("statisticWindow/death = 0", output);
+			Assert.Contains("settingPanel/settingWindow/notificationLabel = ON", output);
+			Assert.Contains("coinWindow/coinPriceLabel0 = $ 5000", output);
+			Assert.DoesNotContain("cannot tap", output);
+		}
+
+		[Fact]
+		public void TheStageListShowsItsStagesWithTheirLocksAndScrollsWhenAnItemIsDragged()
+		{
+			string output = Home("stgStt_0\tTrue\nstgStt_1\tTrue\ncurStg\t3\nstgSta\t1\n").Run(
+				"wait 3", "tap stageModeButton", "wait 2", "show", "drag item2 -450 0", "show", "quit");
+			string[] shows = output.Split("> drag");
+			// Stages 1 to 3 are open; 4, 5 and 6 show the stars they need.
+			Assert.Matches(@"item0/ST = 1\s+\S+item1/ST = 2\s+\S+item2/ST = 3\s+\S+item3/ST = 4\s+\S+item3/UK/LA = 3\s+\S+item4/ST = 5\s+\S+item4/UK/LA = 4\s+\S+item5/ST = 6\s+\S+item5/UK/LA = 5\s", shows[0]);
+			// Dragged left past two items, the two on the left come round on the right as 7 and 8.
+			Assert.Matches(@"item0/ST = 7\s+\S+item0/UK/LA = 6\s+\S+item1/ST = 8\s+\S+item1/UK/LA = 7\s+\S+item2/ST = 3\s", shows[1]);
+			Assert.DoesNotContain("ST = 1\n", shows[1]);
+		}
+
+		[Fact]
+		public void TheOfferOpensAndClosesFromHomeAndABuyTapGrantsNothing()
+		{
+			string output = Home().Run("wait 3", "show", "tap saleButton", "wait 2", "show", "tap buyButton0", "wait 1", "show",
+				"tap saleReturnButton", "wait 2", "show", "quit");
+			Assert.Equal("Home/1,Sale/2,Sale/2,Home/1", States(output));
+			Assert.Contains("saleWindow/itemLabel0 = Godzzila + 8 SP\n", output);
+			Assert.DoesNotContain("(owned)", output);
+			Assert.Contains("homeWindow/homeCoinLabel = 100", output);
+			Assert.DoesNotContain("cannot tap", output);
+		}
+
+		[Fact]
+		public void TheOfferPopsOnceALaunchFromTheSecondLaunchOnAndNeverOnceItHasEnded()
+		{
+			StartProgram start = Home();
+			string first = start.Run("wait 3", "show", "quit");
+			string second = start.Run("wait 3", "show", "tap saleReturnButton", "wait 2", "tap stageModeButton", "wait 2",
+				"tap stageReturnButton", "wait 2", "show", "quit");
+			string ended = Home("ftLn\tFalse\nsled\tTrue\n").Run("wait 3", "show", "tap saleButton", "quit");
+			Assert.Equal("Home/1", States(first));
+			Assert.Equal("Sale/2,Home/1", States(second));
+			Assert.Equal("Home/1", States(ended));
+			Assert.Contains("cannot tap saleButton", ended);
+		}
+	}
+}
