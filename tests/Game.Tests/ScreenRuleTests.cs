@@ -21,7 +21,7 @@ namespace Game.Tests
 			public Scene()
 			{
 				CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-				string save = "ftLn\tFalse\nstgStt_0\tTrue\nstgMsn_0_0\tTrue\nstgMsn_0_2\tTrue\nstgSta\t2\ncurStg\t2\n";
+				string save = "ftLn\tFalse\nrate\tTrue\nstgStt_0\tTrue\nstgMsn_0_0\tTrue\nstgMsn_0_2\tTrue\nstgSta\t2\ncurStg\t2\n";
 				for (int i = 0; i < 16; i++)
 					save += "gdfd_" + i + "\tTrue\n";
 				File.WriteAllText(PrefsPath, save);
@@ -85,22 +85,85 @@ namespace Game.Tests
 		public void TheStageListShowsTheStarsOfTheMissionsDoneAndTheStarsNeededForALockedStage()
 		{
 			Tap("stageModeButton");
-			Transform[] items = new Transform[3];
-			foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
-				if (label.name == "ST" && int.Parse(label.text) <= 3)
-					items[int.Parse(label.text) - 1] = label.transform.parent;
-
-			string[] Stars(Transform item)
-			{
-				Transform cd = item.Find("CD");
-				return cd.gameObject.activeSelf ? new[] { Sprite(cd, "S1"), Sprite(cd, "S2"), Sprite(cd, "S3") } : null;
-			}
-			Assert.Equal(new[] { "ui_star_2", "ui_star_1", "ui_star_2" }, Stars(items[0]));
-			Assert.Equal(new[] { "ui_star_1", "ui_star_1", "ui_star_1" }, Stars(items[1]));
-			Assert.False(items[1].Find("UK").gameObject.activeSelf);
-			Assert.Null(Stars(items[2]));
-			Assert.Equal("2", items[2].Find("UK/LA").GetComponent<UILabel>().text);
+			Transform first = StageItem(1), locked = StageItem(6);
+			Transform stars = first.Find("CD");
+			Assert.True(stars.gameObject.activeSelf);
+			Assert.False(first.Find("UK").gameObject.activeSelf);
+			Assert.Equal(new[] { "ui_star_2", "ui_star_1", "ui_star_2" }, new[] { Sprite(stars, "S1"), Sprite(stars, "S2"), Sprite(stars, "S3") });
+			Assert.False(locked.Find("CD").gameObject.activeSelf);
+			Assert.Equal("5", locked.Find("UK/LA").GetComponent<UILabel>().text);
 			Tap("stageReturnButton");
+		}
+
+		// A stage won: its target, once it has come up, smashed by the monster's blows (as its
+		// attack strikes a building in reach), each round ending on the results screen.
+		[Fact]
+		public void AWonStageIsSettledOnTheResultsScreenAndOpensTheNextStageOnTheStageList()
+		{
+			int coins = GameData.coinNum;
+			Tap("stageModeButton");
+			Play(2);
+			Assert.Equal("STAGE 2 CLEAR", Label("titleLabel"));
+			// The target mission's star; the stage's first clear pays 250 and the mission 50.
+			Assert.Equal("1/3", Label("starLabel"));
+			Assert.True(GameData.stageState[1]);
+			Assert.True(GameData.stageMissionState[1, 0]);
+			Assert.True(int.Parse(Label("coinLabel")) >= 300);
+			Assert.Equal(coins + int.Parse(Label("coinLabel")), GameData.coinNum);
+			Assert.Equal(250 + (int)(CharacterStatus.Instance.Damage / 1000000), int.Parse(Label("expLabel")));
+
+			// Restart after the latest stage leads to the stage list, where stage 3 has opened.
+			Tap("restartButtonOnGameOver");
+			Until(() => UIManager.Peek() == UIState.Stage);
+			Assert.Equal(UIState.Stage, UIManager.Peek());
+			Assert.Equal(3, GameData.curStage);
+			Assert.False(StageItem(3).Find("UK").gameObject.activeSelf);
+			Play(3);
+			Assert.Equal("STAGE 3 CLEAR", Label("titleLabel"));
+			Tap("homeButtonOnGameOver");
+			Until(() => UIManager.Peek() == UIState.Home);
+			Assert.Equal(UIState.Home, UIManager.Peek());
+		}
+
+		static void Play(int stage)
+		{
+			Tap(StageItem(stage).name);
+			Assert.Equal(UIState.Playing, UIManager.Peek());
+			Building target = null;
+			Until(() => (target = Array.Find(UnityEngine.Object.FindObjectsOfType<Building>(), b => b.IsTarget)) != null);
+			Assert.NotNull(target);
+			for (int i = 0; i < 100 && !StageManager.Instance.IsAllTargetFinished; i++)
+			{
+				target.Attack(CharacterStatus.Instance.Attack);
+				EngineLoop.Step(Frame);
+			}
+			Until(() => UIManager.Peek() == UIState.GameOver);
+			EngineLoop.Run(2f, Frame);
+			Assert.Equal(UIState.GameOver, UIManager.Peek());
+		}
+
+		// Lets the game run until the condition holds, 10 s at most.
+		static void Until(Func<bool> condition)
+		{
+			for (int i = 0; i < 300 && !condition(); i++)
+				EngineLoop.Step(Frame);
+		}
+
+		// The stage list's item that shows that stage.
+		static Transform StageItem(int stage)
+		{
+			foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
+				if (label.name == "ST" && label.text == stage.ToString())
+					return label.transform.parent;
+			return null;
+		}
+
+		static string Label(string name)
+		{
+			foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
+				if (label.name == name)
+					return label.text;
+			return null;
 		}
 
 		static string Sprite(Transform parent, string name)

@@ -82,5 +82,27 @@ namespace Game.Tests
 			Assert.Equal("Home/1", States(ended));
 			Assert.Contains("cannot tap saleButton", ended);
 		}
+	
+		// Stage 60 starts at a wanted level that brings the army and the armoured police; the
+		// monster stands still until they wear it down (in 1.5 to 4.5 minutes of play in the runs
+		// seen).
+		[Fact]
+		public void ALostRoundEndsOnResultsFromThatRoundWhichTheStatisticsShowAfterwards()
+		{
+			string output = Home("curStg\t60\nrate\tTrue\n").Run("wait 3", "tap stageModeButton", "wait 2", "tap item5", "wait 2", "show",
+				"wait 120", "wait 120", "wait 120", "show", "tap monsterButtonOnGameOver", "wait 3", "show", "tap monsterReturnButton", "wait 2",
+				"tap achievementButton", "wait 2", "tap statisticButton", "wait 1", "show", "quit");
+			Assert.StartsWith("Playing/1,GameOver/1,Monster/2,Statistic/3", States(output));
+			Assert.Contains("gameOverWindow/titleLabel = STAGE 60 FAILED", output);
+			Assert.Contains("gameOverWindow/starLabel = 0/3", output);
+			string damage = Regex.Match(output, @"gameOverWindow/damageLabel = (\d+)").Groups[1].Value;
+			string coins = Regex.Match(output, @"gameOverWindow/coinLabel = (\d+)").Groups[1].Value;
+			Assert.NotEqual("0", damage);
+			Assert.Contains("gameOverWindow/expLabel = " + ulong.Parse(damage) / 1000000 + "\n", output);
+			Assert.Contains("statisticWindow/damage = " + damage + "\n", output);
+			Assert.Contains("statisticWindow/gain = " + coins + "\n", output);
+			Assert.Contains("statisticWindow/death = 1\n", output);
+			Assert.DoesNotContain("cannot tap", output);
+		}
 	}
 }
