@@ -8,8 +8,8 @@ namespace Game.Tests
 {
 	// The main scene loaded in this process (the only test class that does so: one scene a process),
 	// from a saved game at its second launch, on the home screen with the offer running, stage 1
-	// cleared with two of its missions. Each test starts from home, closing the offer that pops at
-	// launch if it is still open.
+	// cleared with two of its missions and 30 stars (endless mode open). Each test starts from home,
+	// closing the offer that pops at launch if it is still open, and ends there.
 	public class ScreenRuleTests : IClassFixture<ScreenRuleTests.Scene>
 	{
 		const float Frame = 1f / 30f;
@@ -21,7 +21,7 @@ namespace Game.Tests
 			public Scene()
 			{
 				CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-				string save = "ftLn\tFalse\nrate\tTrue\nstgStt_0\tTrue\nstgMsn_0_0\tTrue\nstgMsn_0_2\tTrue\nstgSta\t2\ncurStg\t2\n";
+				string save = "ftLn\tFalse\nrate\tTrue\nstgStt_0\tTrue\nstgMsn_0_0\tTrue\nstgMsn_0_2\tTrue\nstgSta\t30\ncurStg\t2\n";
 				for (int i = 0; i < 16; i++)
 					save += "gdfd_" + i + "\tTrue\n";
 				File.WriteAllText(PrefsPath, save);
@@ -123,6 +123,55 @@ namespace Game.Tests
 			Tap("homeButtonOnGameOver");
 			Until(() => UIManager.Peek() == UIState.Home);
 			Assert.Equal(UIState.Home, UIManager.Peek());
+		}
+
+		// An endless round lost: the monster smashes the buildings nearest to it until the wanted
+		// level brings the police and the army, then stands until they wear it down (about three
+		// minutes of play in the runs seen).
+		[Fact]
+		public void ALostEndlessRoundIsSettledOnTheResultsScreenWithoutTouchingTheStages()
+		{
+			ulong damage = GameData.damage;
+			int deaths = GameData.deathCount, buildings = GameData.destroyedBuilding, stars = GameData.stageStar, coins = GameData.coinNum;
+			Tap("endlessModeButton");
+			Assert.Equal(UIState.Playing, UIManager.Peek());
+			Assert.False(GameController.IsStageMode);
+			CharacterStatus cs = CharacterStatus.Instance;
+			Vector3 at = PlayerController.Instance.character.position;
+			Building[] near = UnityEngine.Object.FindObjectsOfType<Building>();
+			Array.Sort(near, (a, b) => (a.transform.position - at).sqrMagnitude.CompareTo((b.transform.position - at).sqrMagnitude));
+			for (int i = 0, smashed = 0; i < near.Length && (cs.WantedLevel < 1 || smashed < 30); i++)
+			{
+				if (near[i].IsBuilding && near[i].Attack(true))
+					smashed++;
+				EngineLoop.Step(Frame);
+			}
+			for (int i = 0; i < 60 && UIManager.Peek() != UIState.GameOver; i++)
+				EngineLoop.Run(10f, Frame);
+			EngineLoop.Run(2f, Frame);
+
+			Assert.Equal(UIState.GameOver, UIManager.Peek());
+			Assert.Equal("GAME OVER", Label("titleLabel"));
+			// The figures of the round, added to the totals (the fight may go on a moment after).
+			ulong roundDamage = ulong.Parse(Label("damageLabel"));
+			Assert.True(roundDamage > 0 && roundDamage <= cs.Damage);
+			Assert.Equal((roundDamage / 1000000).ToString(), Label("expLabel"));
+			Assert.Equal(coins + int.Parse(Label("coinLabel")), GameData.coinNum);
+			Assert.Equal(damage + roundDamage, GameData.damage);
+			Assert.Equal(deaths + 1, GameData.deathCount);
+			Assert.True(GameData.destroyedBuilding - buildings >= 30);
+			Assert.Equal(stars, GameData.stageStar);
+			// 25 buildings in one round: King Kang's achievement No 2 is complete.
+			Assert.True(Array.Find(GameData.achievementProgress[0], p => p.No == 2).Progress >= 1f);
+
+			Tap("homeButtonOnGameOver");
+			Until(() => UIManager.Peek() == UIState.Home);
+			Tap("achievementButton");
+			Tap("statisticButton");
+			Assert.Equal(GameData.damage.ToString(), Label("damage"));
+			Assert.Equal(GameData.deathCount.ToString(), Label("death"));
+			Tap("statisticReturnButton");
+			Tap("achievementReturnButton");
 		}
 
 		static void Play(int stage)
