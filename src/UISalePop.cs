@@ -2,7 +2,8 @@
 /// When the offer window pops up by itself. UIMain's loading calls AddSalePop once a launch
 /// (unless the daily bonus takes the start), which sets up one pop from the second launch on; the
 /// first occasion UIMain then asks about (the start itself, back home, the monster store, the end
-/// of a stage) takes it. Never once the offer has ended, since UIMain then has no sale window left.
+/// of a stage) once the tutorial has passed the monster store (its third node) takes it. Never once
+/// the offer has ended, since UIMain then has no sale window left.
 /// </summary>
 public class UISalePop
 {
@@ -27,7 +28,7 @@ public class UISalePop
 
 	bool Pop()
 	{
-		if (!isPending || GameData.IsSaleEnd)
+		if (!isPending || GameData.IsSaleEnd || !GameData.IsThirdNodeGuideFinished())
 			return false;
 		isPending = false;
 		return true;

@@ -77,10 +77,15 @@ namespace Game.Tests
 			string second = start.Run("wait 3", "show", "tap saleReturnButton", "wait 2", "tap stageModeButton", "wait 2",
 				"tap stageReturnButton", "wait 2", "show", "quit");
 			string ended = Home("ftLn\tFalse\nsled\tTrue\n").Run("wait 3", "show", "tap saleButton", "quit");
+			// The tutorial not yet past the monster store (step 9 not done): no pop.
+			StartProgram tutorial = new StartProgram();
+			File.WriteAllText(tutorial.PrefsPath, "ftLn\tFalse\ngdfd_0\tTrue\ngdfd_1\tTrue\ngdfd_2\tTrue\ngdfd_3\tTrue\ngdfd_4\tTrue\n");
+			string early = tutorial.Run("wait 3", "show", "quit");
 			Assert.Equal("Home/1", States(first));
 			Assert.Equal("Sale/2,Home/1", States(second));
 			Assert.Equal("Home/1", States(ended));
 			Assert.Contains("cannot tap saleButton", ended);
+			Assert.StartsWith("Home/", States(early));
 		}
 	
 		// Stage 60 starts at a wanted level that brings the army and the armoured police; the
