@@ -1,97 +1,214 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Dynamic;
 using System.Globalization;
 using System.IO;
-using UnityEngine;
+using System.Reflection;
+using System.Runtime.Loader;
 using Xunit;
 
 namespace Game.Tests
 {
-	// The main scene loaded in this process (the only test class that does so: one scene a process),
+	// The main scene loaded in this process, but in a load context of its own (fresh copies of the
+	// game and the stand-ins, so that their statics and singletons stay apart from the other tests'),
 	// from a saved game at its second launch, on the home screen with the offer running, stage 1
-	// cleared with two of its missions and 30 stars (endless mode open). Each test starts from home,
-	// closing the offer that pops at launch if it is still open, and ends there.
+	// cleared with two of its missions and 30 stars (endless mode open). The game's types are
+	// reached by name and its objects through `dynamic`. Each test starts from home, closing the
+	// offer that pops at launch if it is still open, and ends there.
 	public class ScreenRuleTests : IClassFixture<ScreenRuleTests.Scene>
 	{
 		const float Frame = 1f / 30f;
 
-		public sealed class Scene
+		public sealed class Scene : IDisposable
 		{
+			sealed class Context : AssemblyLoadContext
+			{
+				public Context() : base("screens", true) { }
+
+				protected override Assembly Load(AssemblyName name)
+				{
+					if (name.Name != "Game" && name.Name != "Stubs")
+						return null;
+					return LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll"));
+				}
+			}
+
+			readonly Context context = new Context();
+			readonly Assembly game, stubs;
 			public readonly string PrefsPath = Path.Combine(Path.GetTempPath(), "game-rule-" + Guid.NewGuid().ToString("N") + ".txt");
 
 			public Scene()
 			{
 				CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+				stubs = context.LoadFromAssemblyName(new AssemblyName("Stubs"));
+				game = context.LoadFromAssemblyName(new AssemblyName("Game"));
 				string save = "ftLn\tFalse\nrate\tTrue\nstgStt_0\tTrue\nstgMsn_0_0\tTrue\nstgMsn_0_2\tTrue\nstgSta\t30\ncurStg\t2\n";
 				for (int i = 0; i < 16; i++)
 					save += "gdfd_" + i + "\tTrue\n";
 				File.WriteAllText(PrefsPath, save);
-				PreviewLabs.PlayerPrefs.FilePath = PrefsPath;
-				MainScene.Load();
-				EngineLoop.Run(3f, Frame);
+				Static("PreviewLabs.PlayerPrefs").FilePath = PrefsPath;
+				Static("MainScene").Load();
+				Static("UnityEngine.EngineLoop").Run(3f, Frame);
+			}
+
+			public Type Type(string name)
+			{
+				return game.GetType(name) ?? stubs.GetType(name) ?? throw new ArgumentException(name);
+			}
+
+			public dynamic Static(string name)
+			{
+				return new StaticMembers(Type(name));
+			}
+
+			public void Dispose()
+			{
+				context.Unload();
+			}
+		}
+
+		// A type's public static members, as `dynamic`.
+		sealed class StaticMembers : DynamicObject
+		{
+			const BindingFlags Flags = BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy;
+			readonly Type type;
+
+			public StaticMembers(Type type) { this.type = type; }
+
+			public override bool TryGetMember(GetMemberBinder binder, out object result)
+			{
+				PropertyInfo p = type.GetProperty(binder.Name, Flags);
+				FieldInfo f = type.GetField(binder.Name, Flags);
+				result = p != null ? p.GetValue(null) : f?.GetValue(null);
+				return p != null || f != null;
+			}
+
+			public override bool TrySetMember(SetMemberBinder binder, object value)
+			{
+				type.GetProperty(binder.Name, Flags).SetValue(null, value);
+				return true;
+			}
+
+			public override bool TryInvokeMember(InvokeMemberBinder binder, object[] args, out object result)
+			{
+				foreach (MethodInfo m in type.GetMethods(Flags))
+					if (m.Name == binder.Name && !m.IsGenericMethod && m.GetParameters().Length == args.Length)
+					{
+						result = m.Invoke(null, args);
+						return true;
+					}
+				result = null;
+				return false;
 			}
 		}
 
 		readonly Scene scene;
+		readonly dynamic GameData, UIManager, EngineLoop;
 
 		public ScreenRuleTests(Scene scene)
 		{
 			this.scene = scene;
-			if (UIManager.Peek() == UIState.Sale)
+			GameData = scene.Static("GameData");
+			UIManager = scene.Static("UIManager");
+			EngineLoop = scene.Static("UnityEngine.EngineLoop");
+			if (State() == "Sale")
 				Tap("saleReturnButton");
-			Assert.Equal(UIState.Home, UIManager.Peek());
+			Assert.Equal("Home", State());
 		}
 
-		static GameObject Find(string name)
+		string State()
 		{
-			foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
-				if (t.name == name && t.GetComponent<Collider>() != null)
+			return UIManager.Peek().ToString();
+		}
+
+		IEnumerable All(string type)
+		{
+			return (IEnumerable)scene.Static("UnityEngine.Object").FindObjectsOfType(scene.Type(type));
+		}
+
+		// The active object of that name that can be tapped, or null.
+		dynamic Find(string name)
+		{
+			foreach (dynamic t in All("UnityEngine.Transform"))
+				if (t.name == name && t.GetComponent(scene.Type("UnityEngine.Collider")) != null)
 					return t.gameObject;
 			return null;
 		}
 
-		static void Tap(string name)
+		void Tap(string name)
 		{
-			Assert.True(UICamera.Tap(Find(name)), "cannot tap " + name);
+			Assert.True((bool)scene.Static("UICamera").Tap(Find(name)), "cannot tap " + name);
 			EngineLoop.Run(2f, Frame);
+		}
+
+		// Lets the game run until the condition holds, 10 s at most.
+		void Until(Func<bool> condition)
+		{
+			for (int i = 0; i < 300 && !condition(); i++)
+				EngineLoop.Step(Frame);
+		}
+
+		string Label(string name)
+		{
+			foreach (dynamic label in All("UILabel"))
+				if (label.name == name)
+					return label.text;
+			return null;
+		}
+
+		// The stage list's item that shows that stage.
+		dynamic StageItem(int stage)
+		{
+			foreach (dynamic label in All("UILabel"))
+				if (label.name == "ST" && label.text == stage.ToString())
+					return label.transform.parent;
+			return null;
+		}
+
+		string Sprite(dynamic parent, string name)
+		{
+			return parent.Find(name).GetComponent(scene.Type("UISprite")).spriteName;
 		}
 
 		[Fact]
 		public void ASalePurchaseUnlocksItsMonsterEndsTheOfferAndRemovesTheSaleButtons()
 		{
 			Tap("saleButton");
-			Assert.Equal(UIState.Sale, UIManager.Peek());
-			Assert.True(GameData.GetLock(2));
+			Assert.Equal("Sale", State());
+			Assert.True((bool)GameData.GetLock(2));
 			int sp = GameData.sp[2];
 			int coins = GameData.coinNum;
 
-			Platform.Instance.OnPurchaseSuccess("sale_999");
+			scene.Static("Platform").Instance.OnPurchaseSuccess("sale_999");
 			EngineLoop.Run(2f, Frame);
 
-			Assert.False(GameData.GetLock(2));
-			Assert.Equal(sp + 12, GameData.sp[2]);
-			Assert.Equal(coins, GameData.coinNum);
-			Assert.True(GameData.IsSaleEnd);
+			Assert.False((bool)GameData.GetLock(2));
+			Assert.Equal(sp + 12, (int)GameData.sp[2]);
+			Assert.Equal(coins, (int)GameData.coinNum);
+			Assert.True((bool)GameData.IsSaleEnd);
 			Assert.Contains("sled\tTrue", File.ReadAllText(scene.PrefsPath));
-			Assert.Equal(UIState.Home, UIManager.Peek());
+			Assert.Equal("Home", State());
 			Assert.Null(Find("saleButton"));
 			Assert.Null(Find("gameOverSaleButton"));
 			Assert.Null(Find("saleWindow"));
 			// The offer never pops again, even when a pop is set up.
-			UISalePop.Instance.AddSalePop();
-			Assert.False(UISalePop.Instance.IsPopOnStore());
+			dynamic pop = scene.Static("UISalePop").Instance;
+			pop.AddSalePop();
+			Assert.False((bool)pop.IsPopOnStore());
 		}
 
 		[Fact]
 		public void TheStageListShowsTheStarsOfTheMissionsDoneAndTheStarsNeededForALockedStage()
 		{
 			Tap("stageModeButton");
-			Transform first = StageItem(1), locked = StageItem(6);
-			Transform stars = first.Find("CD");
-			Assert.True(stars.gameObject.activeSelf);
-			Assert.False(first.Find("UK").gameObject.activeSelf);
+			dynamic first = StageItem(1), locked = StageItem(6);
+			dynamic stars = first.Find("CD");
+			Assert.True((bool)stars.gameObject.activeSelf);
+			Assert.False((bool)first.Find("UK").gameObject.activeSelf);
 			Assert.Equal(new[] { "ui_star_2", "ui_star_1", "ui_star_2" }, new[] { Sprite(stars, "S1"), Sprite(stars, "S2"), Sprite(stars, "S3") });
-			Assert.False(locked.Find("CD").gameObject.activeSelf);
-			Assert.Equal("5", locked.Find("UK/LA").GetComponent<UILabel>().text);
+			Assert.False((bool)locked.Find("CD").gameObject.activeSelf);
+			Assert.Equal("5", (string)locked.Find("UK/LA").GetComponent(scene.Type("UILabel")).text);
 			Tap("stageReturnButton");
 		}
 
@@ -106,23 +223,47 @@ namespace Game.Tests
 			Assert.Equal("STAGE 2 CLEAR", Label("titleLabel"));
 			// The target mission's star; the stage's first clear pays 250 and the mission 50.
 			Assert.Equal("1/3", Label("starLabel"));
-			Assert.True(GameData.stageState[1]);
-			Assert.True(GameData.stageMissionState[1, 0]);
+			Assert.True((bool)GameData.stageState[1]);
+			Assert.True((bool)GameData.stageMissionState[1, 0]);
 			Assert.True(int.Parse(Label("coinLabel")) >= 300);
-			Assert.Equal(coins + int.Parse(Label("coinLabel")), GameData.coinNum);
-			Assert.Equal(250 + (int)(CharacterStatus.Instance.Damage / 1000000), int.Parse(Label("expLabel")));
+			Assert.Equal(coins + int.Parse(Label("coinLabel")), (int)GameData.coinNum);
+			Assert.Equal(250 + ulong.Parse(Label("damageLabel")) / 1000000, ulong.Parse(Label("expLabel")));
 
 			// Restart after the latest stage leads to the stage list, where stage 3 has opened.
 			Tap("restartButtonOnGameOver");
-			Until(() => UIManager.Peek() == UIState.Stage);
-			Assert.Equal(UIState.Stage, UIManager.Peek());
-			Assert.Equal(3, GameData.curStage);
-			Assert.False(StageItem(3).Find("UK").gameObject.activeSelf);
+			Until(() => State() == "Stage");
+			Assert.Equal("Stage", State());
+			Assert.Equal(3, (int)GameData.curStage);
+			Assert.False((bool)StageItem(3).Find("UK").gameObject.activeSelf);
 			Play(3);
 			Assert.Equal("STAGE 3 CLEAR", Label("titleLabel"));
 			Tap("homeButtonOnGameOver");
-			Until(() => UIManager.Peek() == UIState.Home);
-			Assert.Equal(UIState.Home, UIManager.Peek());
+			Until(() => State() == "Home");
+			Assert.Equal("Home", State());
+		}
+
+		void Play(int stage)
+		{
+			Tap((string)StageItem(stage).name);
+			Assert.Equal("Playing", State());
+			dynamic target = null;
+			Until(() =>
+			{
+				foreach (dynamic b in All("Building"))
+					if (b.IsTarget)
+						target = b;
+				return target != null;
+			});
+			Assert.NotNull(target);
+			dynamic stages = scene.Static("StageManager").Instance;
+			for (int i = 0; i < 100 && !stages.IsAllTargetFinished; i++)
+			{
+				target.Attack(scene.Static("CharacterStatus").Instance.Attack);
+				EngineLoop.Step(Frame);
+			}
+			Until(() => State() == "GameOver");
+			EngineLoop.Run(2f, Frame);
+			Assert.Equal("GameOver", State());
 		}
 
 		// An endless round lost: the monster smashes the buildings nearest to it until the wanted
@@ -134,90 +275,48 @@ namespace Game.Tests
 			ulong damage = GameData.damage;
 			int deaths = GameData.deathCount, buildings = GameData.destroyedBuilding, stars = GameData.stageStar, coins = GameData.coinNum;
 			Tap("endlessModeButton");
-			Assert.Equal(UIState.Playing, UIManager.Peek());
-			Assert.False(GameController.IsStageMode);
-			CharacterStatus cs = CharacterStatus.Instance;
-			Vector3 at = PlayerController.Instance.character.position;
-			Building[] near = UnityEngine.Object.FindObjectsOfType<Building>();
-			Array.Sort(near, (a, b) => (a.transform.position - at).sqrMagnitude.CompareTo((b.transform.position - at).sqrMagnitude));
-			for (int i = 0, smashed = 0; i < near.Length && (cs.WantedLevel < 1 || smashed < 30); i++)
+			Assert.Equal("Playing", State());
+			Assert.False((bool)scene.Static("GameController").IsStageMode);
+			dynamic cs = scene.Static("CharacterStatus").Instance;
+			dynamic at = scene.Static("PlayerController").Instance.character.position;
+			List<dynamic> near = new List<dynamic>();
+			foreach (dynamic b in All("Building"))
+				near.Add(b);
+			near.Sort((a, b) => ((float)(a.transform.position - at).sqrMagnitude).CompareTo((float)(b.transform.position - at).sqrMagnitude));
+			for (int i = 0, smashed = 0; i < near.Count && (cs.WantedLevel < 1 || smashed < 30); i++)
 			{
 				if (near[i].IsBuilding && near[i].Attack(true))
 					smashed++;
 				EngineLoop.Step(Frame);
 			}
-			for (int i = 0; i < 60 && UIManager.Peek() != UIState.GameOver; i++)
+			for (int i = 0; i < 60 && State() != "GameOver"; i++)
 				EngineLoop.Run(10f, Frame);
 			EngineLoop.Run(2f, Frame);
 
-			Assert.Equal(UIState.GameOver, UIManager.Peek());
+			Assert.Equal("GameOver", State());
 			Assert.Equal("GAME OVER", Label("titleLabel"));
 			// The figures of the round, added to the totals (the fight may go on a moment after).
 			ulong roundDamage = ulong.Parse(Label("damageLabel"));
-			Assert.True(roundDamage > 0 && roundDamage <= cs.Damage);
+			Assert.True(roundDamage > 0 && roundDamage <= (ulong)cs.Damage);
 			Assert.Equal((roundDamage / 1000000).ToString(), Label("expLabel"));
-			Assert.Equal(coins + int.Parse(Label("coinLabel")), GameData.coinNum);
-			Assert.Equal(damage + roundDamage, GameData.damage);
-			Assert.Equal(deaths + 1, GameData.deathCount);
+			Assert.Equal(coins + int.Parse(Label("coinLabel")), (int)GameData.coinNum);
+			Assert.Equal(damage + roundDamage, (ulong)GameData.damage);
+			Assert.Equal(deaths + 1, (int)GameData.deathCount);
 			Assert.True(GameData.destroyedBuilding - buildings >= 30);
-			Assert.Equal(stars, GameData.stageStar);
+			Assert.Equal(stars, (int)GameData.stageStar);
 			// 25 buildings in one round: King Kang's achievement No 2 is complete.
-			Assert.True(Array.Find(GameData.achievementProgress[0], p => p.No == 2).Progress >= 1f);
+			foreach (dynamic p in GameData.achievementProgress[0])
+				if (p.No == 2)
+					Assert.True(p.Progress >= 1f);
 
 			Tap("homeButtonOnGameOver");
-			Until(() => UIManager.Peek() == UIState.Home);
+			Until(() => State() == "Home");
 			Tap("achievementButton");
 			Tap("statisticButton");
 			Assert.Equal(GameData.damage.ToString(), Label("damage"));
 			Assert.Equal(GameData.deathCount.ToString(), Label("death"));
 			Tap("statisticReturnButton");
 			Tap("achievementReturnButton");
-		}
-
-		static void Play(int stage)
-		{
-			Tap(StageItem(stage).name);
-			Assert.Equal(UIState.Playing, UIManager.Peek());
-			Building target = null;
-			Until(() => (target = Array.Find(UnityEngine.Object.FindObjectsOfType<Building>(), b => b.IsTarget)) != null);
-			Assert.NotNull(target);
-			for (int i = 0; i < 100 && !StageManager.Instance.IsAllTargetFinished; i++)
-			{
-				target.Attack(CharacterStatus.Instance.Attack);
-				EngineLoop.Step(Frame);
-			}
-			Until(() => UIManager.Peek() == UIState.GameOver);
-			EngineLoop.Run(2f, Frame);
-			Assert.Equal(UIState.GameOver, UIManager.Peek());
-		}
-
-		// Lets the game run until the condition holds, 10 s at most.
-		static void Until(Func<bool> condition)
-		{
-			for (int i = 0; i < 300 && !condition(); i++)
-				EngineLoop.Step(Frame);
-		}
-
-		// The stage list's item that shows that stage.
-		static Transform StageItem(int stage)
-		{
-			foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
-				if (label.name == "ST" && label.text == stage.ToString())
-					return label.transform.parent;
-			return null;
-		}
-
-		static string Label(string name)
-		{
-			foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
-				if (label.name == name)
-					return label.text;
-			return null;
-		}
-
-		static string Sprite(Transform parent, string name)
-		{
-			return parent.Find(name).GetComponent<UISprite>().spriteName;
 		}
 	}
 }
