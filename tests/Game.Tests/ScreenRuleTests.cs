@@ -174,6 +174,16 @@ namespace Game.Tests
 		[Fact]
 		public void ASalePurchaseUnlocksItsMonsterEndsTheOfferAndRemovesTheSaleButtons()
 		{
+			// While the offer runs, it pops over the monster store and its return button goes back
+			// to the store.
+			scene.Static("UISalePop").Instance.AddSalePop();
+			Tap("monsterButton");
+			Assert.Equal("Sale", State());
+			Tap("saleReturnButton");
+			Assert.Equal("Monster", State());
+			Assert.True((bool)scene.Static("UIMain").Instance.monsterWindow.activeSelf);
+			Tap("monsterReturnButton");
+
 			Tap("saleButton");
 			Assert.Equal("Sale", State());
 			Assert.True((bool)GameData.GetLock(2));
