@@ -35,11 +35,12 @@ public class InputManager : Singleton<InputManager>
 	}
 
 	// Called by UIMain as a round's play screen opens: clears the cooldowns of the last round,
-	// hands control to the player and starts play.
+	// starts the traffic, hands control to the player and starts play.
 	public void Init()
 	{
 		critTicking.Reset();
 		runTicking.Reset();
+		Singleton<VehicleManager>.Instance.Init();
 		EnableJoystick();
 		EnableControl();
 		GameController.SetState(GameState.Playing);

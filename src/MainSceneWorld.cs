@@ -179,10 +179,11 @@ public static partial class MainScene
 		return root.transform;
 	}
 
+	// The eye and fury effects loop: they last the whole fury, until PlayerController despawns them.
 	static void Effect(string name, bool common)
 	{
 		GameObject fx = Prefab("FX/" + name, name);
-		fx.AddComponent<ParticleSystem>();
+		fx.AddComponent<ParticleSystem>().loop = name.Contains("EyeFX") || name.Contains("FuryFX");
 		fx.AddComponent<FXSystem>().isCommonFX = common;
 	}
 
