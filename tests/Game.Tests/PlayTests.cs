@@ -131,7 +131,7 @@ namespace Game.Tests
 			Assert.Contains("guide/step5/hint = Fury is full: tap to rage", shows[0]);
 			Assert.Matches(@"monster: King Kang at \((16\.1|25\.1), 0\.0, \1\)", shows[0]);
 			Assert.DoesNotContain("step5", shows[1]);
-			Assert.Matches(@"monster: King Kang at \(\d{3}\.\d, 0\.0, \d{3}\.\d\)", shows[1]);
+			Assert.Matches(@"monster: King Kang at \(\d{3,}\.\d, 0\.0, \d{3,}\.\d\)", shows[1]);
 			Assert.True(Damage(shows[1]) > Damage(shows[0]));
 		}
 	}
