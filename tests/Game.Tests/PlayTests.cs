@@ -9,12 +9,12 @@ namespace Game.Tests
 	// Rounds played in the start program, from a saved game past the tutorial.
 	public class PlayTests
 	{
-		// A save with every tutorial step done except those named, past the first login, plus any
-		// more lines (key, tab, value).
+		// A save with every tutorial step done except those named, past the first login and the
+		// offer, plus any more lines (key, tab, value).
 		static StartProgram Saved(int[] stepsLeft, params string[] more)
 		{
 			StartProgram start = new StartProgram();
-			List<string> lines = new List<string> { "ftLn\tFalse" };
+			List<string> lines = new List<string> { "ftLn\tFalse", "sled\tTrue" };
 			for (int i = 0; i < 16; i++)
 				if (!stepsLeft.Contains(i))
 					lines.Add("gdfd_" + i + "\tTrue");

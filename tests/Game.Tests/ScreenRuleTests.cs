@@ -48,6 +48,7 @@ namespace Game.Tests
 					save += "gdfd_" + i + "\tTrue\n";
 				File.WriteAllText(PrefsPath, save);
 				Static("PreviewLabs.PlayerPrefs").FilePath = PrefsPath;
+				Static("UnityEngine.Random").InitState(1);
 				Static("MainScene").Load();
 				Static("UnityEngine.EngineLoop").Run(3f, Frame);
 			}

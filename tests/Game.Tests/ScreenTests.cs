@@ -95,7 +95,7 @@ namespace Game.Tests
 		public void ALostRoundEndsOnResultsFromThatRoundWhichTheStatisticsShowAfterwards()
 		{
 			string output = Home("curStg\t60\nrate\tTrue\n").Run("wait 3", "tap stageModeButton", "wait 2", "tap item5", "wait 2", "show",
-				"wait 120", "wait 120", "wait 120", "show", "tap monsterButtonOnGameOver", "wait 3", "show", "tap monsterReturnButton", "wait 2",
+				"wait 130", "show", "tap monsterButtonOnGameOver", "wait 3", "show", "tap monsterReturnButton", "wait 2",
 				"tap achievementButton", "wait 2", "tap statisticButton", "wait 1", "show", "quit");
 			Assert.StartsWith("Playing/1,GameOver/1,Monster/2,Statistic/3", States(output));
 			Assert.Contains("gameOverWindow/titleLabel = STAGE 60 FAILED", output);
