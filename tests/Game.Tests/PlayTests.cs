@@ -3,42 +3,17 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Xunit;
+using static Game.Tests.StartProgram;
 
 namespace Game.Tests
 {
 	// Rounds played in the start program, from a saved game past the tutorial.
 	public class PlayTests
 	{
-		// A save with every tutorial step done except those named, past the first login and the
-		// offer, plus any more lines (key, tab, value).
-		static StartProgram Saved(int[] stepsLeft, params string[] more)
-		{
-			StartProgram start = new StartProgram();
-			List<string> lines = new List<string> { "ftLn\tFalse", "sled\tTrue" };
-			for (int i = 0; i < 16; i++)
-				if (!stepsLeft.Contains(i))
-					lines.Add("gdfd_" + i + "\tTrue");
-			lines.AddRange(more);
-			File.WriteAllText(start.PrefsPath, string.Join("\n", lines) + "\n");
-			return start;
-		}
-
-		// What each show printed, in order.
-		static string[] Shows(string output)
-		{
-			string[] parts = output.Split("> show\n");
-			return parts.Skip(1).Select(p => p.Split("\n> ")[0]).ToArray();
-		}
-
 		static ulong Damage(string show)
 		{
 			string line = show.Split('\n').First(l => l.Contains("playWindow/status/damageTween = "));
 			return ulong.Parse(line.Substring(line.IndexOf('=') + 2).Replace(",", ""));
-		}
-
-		static string[] Repeat(int times, params string[] commands)
-		{
-			return Enumerable.Repeat(commands, times).SelectMany(c => c).ToArray();
 		}
 
 		// The monster starts at a tile centre, between the blocks of its four quadrants. The screen's

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Game.Tests.StartProgram;
 
 namespace Game.Tests
 {
@@ -12,33 +13,15 @@ namespace Game.Tests
 	// the monster's position from `show` between moves.
 	public class RoundTests
 	{
-		// A save past the tutorial (but for the steps named), plus any more lines (key, tab, value).
+		// StartProgram's save, past the rating prompt too.
 		static StartProgram Saved(int[] stepsLeft, params string[] more)
 		{
-			StartProgram start = new StartProgram();
-			List<string> lines = new List<string> { "ftLn\tFalse", "sled\tTrue", "rate\tTrue" };
-			for (int i = 0; i < 16; i++)
-				if (!stepsLeft.Contains(i))
-					lines.Add("gdfd_" + i + "\tTrue");
-			lines.AddRange(more);
-			File.WriteAllText(start.PrefsPath, string.Join("\n", lines) + "\n");
-			return start;
-		}
-
-		// What each show printed, in order.
-		static string[] Shows(string output)
-		{
-			return output.Split("> show\n").Skip(1).Select(p => p.Split("\n> ")[0]).ToArray();
+			return StartProgram.Saved(stepsLeft, more.Prepend("rate\tTrue").ToArray());
 		}
 
 		static string Label(string show, string name)
 		{
 			return Regex.Match(show, "/" + name + " = ([^\n]*)").Groups[1].Value;
-		}
-
-		static string[] Repeat(int times, params string[] commands)
-		{
-			return Enumerable.Repeat(commands, times).SelectMany(c => c).ToArray();
 		}
 
 		// Walks (the joystick moves given), then hits what stands in front that many times.

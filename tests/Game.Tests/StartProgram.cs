@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 
 namespace Game.Tests
 {
@@ -12,6 +14,31 @@ namespace Game.Tests
 		public readonly string PrefsPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N") + ".txt");
 
 		public int Seed = 1;
+
+		// A save past the tutorial (but for the steps named), the first login and the offer, plus
+		// any more lines (key, tab, value).
+		public static StartProgram Saved(int[] stepsLeft, params string[] more)
+		{
+			StartProgram start = new StartProgram();
+			List<string> lines = new List<string> { "ftLn\tFalse", "sled\tTrue" };
+			for (int i = 0; i < 16; i++)
+				if (!stepsLeft.Contains(i))
+					lines.Add("gdfd_" + i + "\tTrue");
+			lines.AddRange(more);
+			File.WriteAllText(start.PrefsPath, string.Join("\n", lines) + "\n");
+			return start;
+		}
+
+		// What each show printed, in order.
+		public static string[] Shows(string output)
+		{
+			return output.Split("> show\n").Skip(1).Select(p => p.Split("\n> ")[0]).ToArray();
+		}
+
+		public static string[] Repeat(int times, params string[] commands)
+		{
+			return Enumerable.Repeat(commands, times).SelectMany(c => c).ToArray();
+		}
 
 		public string Run(params string[] commands)
 		{
