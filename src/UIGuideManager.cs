@@ -179,44 +179,38 @@ public class UIGuideManager : Singleton<UIGuideManager>
 		started = null;
 	}
 
-	// A node starts only while guides are enabled and no other step is shown or waiting.
+	// A node starts at its first step only while guides are enabled, no other step is shown or
+	// waiting, and the node is not finished.
+	void StartNode(bool isFinished, int step)
+	{
+		if (isEnabled && current < 0 && !isFinished)
+		{
+			GuideStart(step);
+		}
+	}
+
 	public void StartFirstNodeGuide()
 	{
-		if (isEnabled && current < 0 && !GameData.IsFirstNodeGuideFinished())
-		{
-			GuideStart(0);
-		}
+		StartNode(GameData.IsFirstNodeGuideFinished(), 0);
 	}
 
 	public void StartSecondNodeGuide()
 	{
-		if (isEnabled && current < 0 && !GameData.IsSecondNodeGuideFinished())
-		{
-			GuideStart(5);
-		}
+		StartNode(GameData.IsSecondNodeGuideFinished(), 5);
 	}
 
 	public void StartFourthNodeGuide()
 	{
-		if (isEnabled && current < 0 && !GameData.IsFourthNodeGuideFinished())
-		{
-			GuideStart(10);
-		}
+		StartNode(GameData.IsFourthNodeGuideFinished(), 10);
 	}
 
 	public void StartFifthNodeGuide()
 	{
-		if (isEnabled && current < 0 && !GameData.IsFifthNodeGuideFinished())
-		{
-			GuideStart(11);
-		}
+		StartNode(GameData.IsFifthNodeGuideFinished(), 11);
 	}
 
 	public void StartNinthNodeGuide()
 	{
-		if (isEnabled && current < 0 && !GameData.GetGuideFinished(15))
-		{
-			GuideStart(15);
-		}
+		StartNode(GameData.GetGuideFinished(15), 15);
 	}
 }
