@@ -133,10 +133,12 @@ namespace UnityEngine
 						any = true;
 					}
 			}
+			// A behaviour enabled during the Update pass gets its first Update in the next frame.
 			Component[] list = behaviours.ToArray();
-			foreach (Component c in list)
-				if (Runs(c) && started.Contains(c))
-					Call(c, "Update", null);
+			bool[] updating = Array.ConvertAll(list, c => Runs(c) && started.Contains(c));
+			for (int i = 0; i < list.Length; i++)
+				if (updating[i] && Runs(list[i]))
+					Call(list[i], "Update", null);
 			StepCoroutines();
 			foreach (Component c in list)
 				if (Runs(c) && started.Contains(c))

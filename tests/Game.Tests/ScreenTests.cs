@@ -109,5 +109,18 @@ namespace Game.Tests
 			Assert.Contains("statisticWindow/death = 1\n", output);
 			Assert.DoesNotContain("cannot tap", output);
 		}
+
+		// The back key at home opens the quit dialog every time, not only the first (the dialog's
+		// own back-key check must not see the press that opened it); Yes quits, saving.
+		[Fact]
+		public void TheBackKeyOpensTheQuitDialogEachTimeAndYesQuitsSaving()
+		{
+			StartProgram start = Home();
+			string output = start.Run("wait 3", "escape", "show", "escape", "escape", "show", "tap quitGameNoButton",
+				"escape", "show", "tap quitGameYesButton", "show");
+			Assert.Equal(new[] { "Quit/2", "Quit/2", "Quit/2" }, States(output).Split(','));
+			Assert.DoesNotContain("cannot tap", output);
+			Assert.Contains("acheNo_0_0\t0", File.ReadAllText(start.PrefsPath));
+		}
 	}
 }
