@@ -324,8 +324,7 @@ public class SkillManager : MonoBehaviour {
 
     /// <summary>
     /// Rebuilds stats from level and evolution, then drops every skill effect for this monster.
-    /// actionState is not cleared here, so the once-only guard still blocks those actions from
-    /// applying again.
+    /// Its names leave actionState, so that its skills apply again when bought again.
     /// </summary>
     public static void RestoreSp(int index)
     {
@@ -341,6 +340,9 @@ public class SkillManager : MonoBehaviour {
         speedExtra[index] = 0f;
         atkRange[index] = atkOriginRange[index];
         critRange[index] = critOriginRange[index];
+        foreach (string name in new List<string>(actionState.Keys))
+            if (name[name.Length - 1] - '0' == index)
+                actionState.Remove(name);
     }
 
     /// <summary>

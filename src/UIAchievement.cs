@@ -216,6 +216,7 @@ public class UIAchievement : UISelection
 		// Each row is filled through its No, so descriptions, goals and icons follow the sorted
 		// order.
 		nameLabel.text = monsterName[current];
+		RefreshSpecDescription();
 		
 		AchievementProgress[] achievementProgress = GameData.achievementProgress[current];
 		

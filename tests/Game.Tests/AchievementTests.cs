@@ -59,5 +59,14 @@ namespace Game.Tests
 			string second = start.Run(look);
 			Assert.Equal(10, Regex.Matches(second, "claimLabel\\d = CLAIMED").Count);
 		}
+
+		[Fact]
+		public void BrowsingToAnotherMonsterShowsThatMonstersGoals()
+		{
+			string output = StartProgram.Saved(new int[0]).Run("wait 3", "tap achievementButton", "wait 2", "tap nextButton", "wait 2", "show", "quit");
+			Assert.Contains("achievementWindow/nameLabel = GODZZILRA", output);
+			Assert.Contains(" = Keep online for 4 minutes.", output);
+			Assert.DoesNotContain(" = Keep online for 3 minutes.", output);
+		}
 	}
 }
