@@ -43,7 +43,7 @@ namespace Game.Tests
 			List<string> script = new List<string> { "wait 3", "tap stageModeButton", "wait 2", "tap item2", "wait 2", "show" };
 			Smash(script, 16, "joystick -89 -45 2", "joystick -90 -44 1.6");
 			script.Add("show");
-			Smash(script, 15, "joystick 91 -42 2", "joystick 90 -43 2", "joystick 91 -42 0.9");
+			Smash(script, 16, "joystick 91 -42 2", "joystick 90 -43 2", "joystick 91 -42 0.9");
 			script.AddRange(new[] { "show", "wait 3", "show", "tap restartButtonOnGameOver", "wait 4", "show", "quit" });
 			StartProgram start = Saved(new int[0], "curStg\t11", "stgSta\t10");
 			string output = start.Run(script.ToArray());
@@ -93,7 +93,7 @@ namespace Game.Tests
 		// An endless round lost: the monster smashes what it walks up to, rages twice (the first
 		// time on the fury guide, step 5 left undone, which fills the gauge at the first fall),
 		// then stands where the second rage left it, with the police, the rocket trucks and the
-		// army after it, until they wear it down (about 210 s of play in all). The results are
+		// army after it, until they wear it down (about 240 s of play in all). The results are
 		// those of the round: no damage, coins or deaths were counted before it, and an endless
 		// round earns a millionth of its damage in exp and leaves the stages alone. The home
 		// button leads home, with the coins.
@@ -113,7 +113,7 @@ namespace Game.Tests
 			Smash(script, 7, "joystick -18 -98 2");
 			Smash(script, 6, "joystick -52 -85 1.2");
 			Smash(script, 8, "joystick 38 -92 0.7");
-			script.AddRange(new[] { "wait 1", "tap furyButton", "wait 14", "show", "wait 68", "show", "tap homeButtonOnGameOver", "wait 3", "show", "quit" });
+			script.AddRange(new[] { "wait 1", "tap furyButton", "wait 14", "show", "wait 100", "show", "tap homeButtonOnGameOver", "wait 3", "show", "quit" });
 			StartProgram start = Saved(new[] { 5 }, "stgSta\t30");
 			string output = start.Run(script.ToArray());
 			string[] shows = Shows(output);
