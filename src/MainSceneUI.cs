@@ -145,6 +145,12 @@ public static partial class MainScene
 		ui.gameOverSettingButton = Button("gameOverSettingButton", over);
 		ui.gameOverSaleButton = Button("gameOverSaleButton", over);
 		ui.rateWindow = Window("rateWindow", r);
+		// Its two buttons: rate opens the store's rating; both close the window back to the results.
+		EventDelegate.Callback closeRate = delegate { NGUITools.SetActive(ui.rateWindow, false); UIManager.Pop(); };
+		UIButton rate = Button("rateButton", ui.rateWindow.transform).GetComponent<UIButton>();
+		EventDelegate.Add(rate.onClick, Platform.Rating);
+		EventDelegate.Add(rate.onClick, closeRate);
+		EventDelegate.Add(Button("laterButton", ui.rateWindow.transform).GetComponent<UIButton>().onClick, closeRate);
 
 		ui.achievementWindow = Window("achievementWindow", r, out tween);
 		ui.achievementTween = new UITweener[] { tween };

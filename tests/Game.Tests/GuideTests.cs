@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -21,6 +22,12 @@ namespace Game.Tests
 				save += "gdfd_" + i + "\tTrue\n";
 			return save + string.Join("\n", lines) + "\n";
 		}
+
+		// The first round from an empty save, to its results: the five steps, the view back, a walk up to
+		// stage 1's target, a blow that fills the fury gauge and the rage (step 5) that smashes it.
+		static readonly string[] FirstRound = { "wait 3", "drag joystick 0 50", "tap attackButton", "tap critButton", "tap runButton",
+			"tap viewButton", "wait 2", "tap viewButton", "wait 10", "joystick -89 -45 2", "joystick -90 -44 1.6", "tap attackButton", "wait 4",
+			"tap furyButton", "wait 12", "show" };
 
 		[Fact]
 		public void AFreshSavePlaysTheFirstRoundStepByStepSavesEachStepAndTheNextLaunchOpensHome()
@@ -63,6 +70,25 @@ namespace Game.Tests
 			Assert.Contains("ui: Mission (2 open)", shows[2]);
 			Assert.DoesNotContain("/hint = ", shows[2]);
 			Assert.Contains("gdfd_15\tTrue", File.ReadAllText(start.PrefsPath));
+		}
+
+		// The first round's results show the rating window; either of its buttons closes it and leaves
+		// the results on top, which the coin shop then returns to.
+		[Fact]
+		public void TheFirstResultsRatingWindowClosesByEitherButtonBackToTheResults()
+		{
+			foreach (string button in new[] { "rateButton", "laterButton" })
+			{
+				string output = new StartProgram().Run(FirstRound.Concat(new[] { "tap " + button, "show", "tap gameOverCoinButton", "wait 2",
+					"tap coinReturnButton", "wait 2", "show", "tap " + button, "quit" }).ToArray());
+				string[] shows = Shows(output);
+				Assert.Contains("ui: Rating (2 open)", shows[0]);
+				Assert.Contains("gameOverWindow/titleLabel = STAGE 1 CLEAR", shows[0]);
+				Assert.Contains("ui: GameOver (1 open)", shows[1]);
+				Assert.Contains("ui: GameOver (1 open)", shows[2]);
+				Assert.DoesNotContain("homeWindow/", shows[2]);
+				Assert.Contains("cannot tap " + button, shows[2]);
+			}
 		}
 
 		// The node starters, in one process: a node starts only while guides are enabled, no step is
