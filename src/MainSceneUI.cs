@@ -224,11 +224,10 @@ public static partial class MainScene
 		Add<UILabel>(name, parent).gameObject.AddComponent<UIUpdateLabel>();
 	}
 
-	// A card carousel: the scroll view with a collider to drag, the cards named with their index.
+	// A card carousel: the scroll view, dragged by its cards (each with a collider), the cards named with their index.
 	static void Selection(UISelection s, Transform parent)
 	{
 		s.mScrollView = Add<UIScrollView>("scrollView", parent);
-		s.mScrollView.gameObject.AddComponent<BoxCollider>();
 		s.mCenterOnChild = Add<UICenterOnChild>("grid", s.mScrollView.transform);
 		s.monsterTrans = new Transform[4];
 		for (int i = 0; i < 4; i++)
@@ -236,6 +235,7 @@ public static partial class MainScene
 			s.monsterTrans[i] = Node("card" + i, s.mCenterOnChild.transform).transform;
 			s.monsterTrans[i].localPosition = new Vector3(300f * i, 0f, 0f);
 			s.monsterTrans[i].gameObject.AddComponent<BoxCollider>();
+			s.monsterTrans[i].gameObject.AddComponent<UIDragScrollView>();
 		}
 	}
 

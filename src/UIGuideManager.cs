@@ -72,6 +72,8 @@ public class UIGuideManager : Singleton<UIGuideManager>
 		isEnabled = state;
 		if (state && Instance && current < 0 && GameData.IsFirstNodeGuideFinished() && !GameData.IsThirdNodeGuideFinished())
 		{
+			// While this node runs, the store opens on King Kang (UIMonster.Init).
+			UIMonster.isGuiding = true;
 			Instance.GuideStart(6);
 		}
 	}
@@ -92,6 +94,7 @@ public class UIGuideManager : Singleton<UIGuideManager>
 		}
 		current = step;
 		isGuiding = true;
+		HoldStore();
 		tap.current = step;
 		// The first activation runs the step's Start, which calls its GuideStart.
 		NGUITools.SetActive(tap.gameObject, true);
@@ -108,8 +111,16 @@ public class UIGuideManager : Singleton<UIGuideManager>
 	{
 		current = step;
 		isGuiding = true;
+		HoldStore();
 		pendingStep = step;
 		pendingTime = Time.realtimeSinceStartup + delay;
+	}
+
+	// The store's carousel can't be dragged while step 7 is current, and drags again at any other.
+	void HoldStore()
+	{
+		if (UIMain.Instance)
+			UIMain.Instance.monsterController.InitMonsterView();
 	}
 
 	public UIGuideTap GetUIGuideTap(int step)

@@ -1,4 +1,4 @@
-// Stand-in for NGUI's controls and layout: UIButton, UIProgressBar, UISlider, UIScrollView, UICenterOnChild, UIAnchor, UIViewport.
+// Stand-in for NGUI's controls and layout: UIButton, UIProgressBar, UISlider, UIScrollView, UIDragScrollView, UICenterOnChild, UIAnchor, UIViewport.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -71,7 +71,7 @@ public class UISlider : UIProgressBar
 {
 }
 
-// Dragged by the host (UICamera.DragStart/DragMove/DragEnd on this object, which needs a collider):
+// Dragged by the host (UICamera.DragStart/DragMove/DragEnd on this object, which needs a collider, or on a UIDragScrollView below it):
 // moves along its axis; when the drag ends, a UICenterOnChild below it recentres.
 public class UIScrollView : MonoBehaviour
 {
@@ -144,6 +144,25 @@ public class UIScrollView : MonoBehaviour
 		UICenterOnChild center = GetComponentInChildren<UICenterOnChild>();
 		if (center != null)
 			center.Recenter();
+	}
+}
+
+// On a child of a scroll view, with a collider: the press and drag it gets go on to the scroll view.
+public class UIDragScrollView : MonoBehaviour
+{
+	void OnPress(bool pressed) { Forward("OnPress", pressed); }
+
+	void OnDragStart() { Forward("OnDragStart", null); }
+
+	void OnDrag(Vector2 delta) { Forward("OnDrag", delta); }
+
+	void OnDragEnd() { Forward("OnDragEnd", null); }
+
+	void Forward(string message, object arg)
+	{
+		UIScrollView sv = GetComponentInParent<UIScrollView>();
+		if (sv != null)
+			sv.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
 	}
 }
 

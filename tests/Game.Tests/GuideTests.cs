@@ -91,6 +91,22 @@ namespace Game.Tests
 			}
 		}
 
+		// At step 7 a drag of the store's card leaves King Kang shown and the upgrade button opens the
+		// upgrade screen with step 8; once the tutorial is over, the card drags to the next monster.
+		[Fact]
+		public void AtStepSevenTheStoreStaysOnKingKangAndDragsAgainAfterTheTutorial()
+		{
+			string[] shows = Shows(new StartProgram().Run(FirstRound.Concat(new[] { "tap monsterButtonOnGameOver", "wait 3", "drag card0 -300 0",
+				"wait 1", "show", "tap upgradeButton", "wait 3", "show", "tap buyButton", "wait 2", "tap guideTarget9", "wait 3", "tap stageReturnButton",
+				"wait 2", "tap monsterButton", "wait 3", "drag card0 -300 0", "wait 1", "show", "quit" }).ToArray()));
+			Assert.Contains("guide/step7/hint = Upgrade your monster", shows[1]);
+			Assert.Contains("monsterWindow/nameLabel = KING KANG", shows[1]);
+			Assert.Contains("ui: Upgrade (3 open)", shows[2]);
+			Assert.Contains("guide/step8/hint = Buy a skill", shows[2]);
+			Assert.DoesNotContain("/hint = ", shows[3]);
+			Assert.Contains("monsterWindow/nameLabel = GODZZILRA", shows[3]);
+		}
+
 		// The node starters, in one process: a node starts only while guides are enabled, no step is
 		// shown or waiting and its last step is unsaved; the game-over node starts when the game-over
 		// window enables guides once the first node is done; a delayed step is current at once.
