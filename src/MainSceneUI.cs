@@ -145,6 +145,12 @@ public static partial class MainScene
 		ui.gameOverSettingButton = Button("gameOverSettingButton", over);
 		ui.gameOverSaleButton = Button("gameOverSaleButton", over);
 		ui.rateWindow = Window("rateWindow", r);
+		// Its two buttons: rate opens the store's rating; both close the window back to the results.
+		EventDelegate.Callback closeRate = delegate { NGUITools.SetActive(ui.rateWindow, false); UIManager.Pop(); };
+		UIButton rate = Button("rateButton", ui.rateWindow.transform).GetComponent<UIButton>();
+		EventDelegate.Add(rate.onClick, Platform.Rating);
+		EventDelegate.Add(rate.onClick, closeRate);
+		EventDelegate.Add(Button("laterButton", ui.rateWindow.transform).GetComponent<UIButton>().onClick, closeRate);
 
 		ui.achievementWindow = Window("achievementWindow", r, out tween);
 		ui.achievementTween = new UITweener[] { tween };
@@ -218,11 +224,10 @@ public static partial class MainScene
 		Add<UILabel>(name, parent).gameObject.AddComponent<UIUpdateLabel>();
 	}
 
-	// A card carousel: the scroll view with a collider to drag, the cards named with their index.
+	// A card carousel: the scroll view, dragged by its cards (each with a collider), the cards named with their index.
 	static void Selection(UISelection s, Transform parent)
 	{
 		s.mScrollView = Add<UIScrollView>("scrollView", parent);
-		s.mScrollView.gameObject.AddComponent<BoxCollider>();
 		s.mCenterOnChild = Add<UICenterOnChild>("grid", s.mScrollView.transform);
 		s.monsterTrans = new Transform[4];
 		for (int i = 0; i < 4; i++)
@@ -230,6 +235,7 @@ public static partial class MainScene
 			s.monsterTrans[i] = Node("card" + i, s.mCenterOnChild.transform).transform;
 			s.monsterTrans[i].localPosition = new Vector3(300f * i, 0f, 0f);
 			s.monsterTrans[i].gameObject.AddComponent<BoxCollider>();
+			s.monsterTrans[i].gameObject.AddComponent<UIDragScrollView>();
 		}
 	}
 
