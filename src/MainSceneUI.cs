@@ -34,6 +34,7 @@ public static partial class MainScene
 		endless.notify = Add<UINotify>("endlessNotify", home);
 		endless.notify.notifyWindow = Node("endlessNotifyWindow", home, false);
 		endless.notify.notify = Add<UINotifyLabel>("notice", endless.notify.notifyWindow.transform);
+		endless.notify.notify.clone = endless.notify.notifyWindow;
 		Fill(endless.notify.notify, endless.notify.notify.transform);
 		((UINotifyLabel)endless.notify.notify).itemLabel.text = "Get 30 stars in stage mode to unlock";
 		Fill(endless, home);
@@ -172,11 +173,14 @@ public static partial class MainScene
 		UINotifyManager notices = root.AddComponent<UINotifyManager>();
 		notices.notifyWindow = Node("notifyWindow", r, false);
 		notices.notifyLabel = Add<UINotifyLabel>("notifyLabel", notices.notifyWindow.transform);
+		notices.notifyLabel.clone = notices.notifyWindow;
 		Fill(notices.notifyLabel, notices.notifyLabel.transform);
 		notices.notifyLabel.GetComponent<TweenPosition>().enabled = false;
 
 		Guide(ui, r);
-		Fill(Add<UIRadar>("radar", r), r);
+		// The radar's label and markers are the play screen's, hidden with it after a round; its
+		// script stays on the root, awake from the start.
+		Fill(Add<UIRadar>("radar", r), ui.playWindow.transform);
 	}
 
 	// The tutorial's 16 steps, inactive until UIGuideManager shows them, each with its target, a
@@ -233,7 +237,8 @@ public static partial class MainScene
 		}
 	}
 
-	// The skill tree: for each monster a window of its 15 skill buttons, named by their table rows.
+	// The skill tree: for each monster a window of its 15 skill buttons, named by their table rows;
+	// the buy button with its UIButton, and the two point dialogs with their buttons and labels inside.
 	static void Upgrade(UIMain ui)
 	{
 		UIUpgrade up = ui.upgradeWindow.AddComponent<UIUpgrade>();
@@ -256,6 +261,16 @@ public static partial class MainScene
 					up.skillButton[i++] = b;
 				}
 		}
+		up.buyButton = Button("buyButton", ui.upgradeWindow.transform);
+		up.buyUIButton = up.buyButton.GetComponent<UIButton>();
+		up.restoreSpWindow = Window("restoreSpWindow", ui.upgradeWindow.transform, out up.restoreSpTween);
+		up.restoreSpYesButton = Button("restoreSpYesButton", up.restoreSpWindow.transform);
+		up.restoreSpNoButton = Button("restoreSpNoButton", up.restoreSpWindow.transform);
+		up.buySpWindow = Window("buySpWindow", ui.upgradeWindow.transform, out up.buySpTween);
+		up.buySpYesButton = Button("buySpYesButton", up.buySpWindow.transform);
+		up.buySpNoButton = Button("buySpNoButton", up.buySpWindow.transform);
+		up.spNumLabel = Add<UILabel>("spNumLabel", up.buySpWindow.transform);
+		up.spPriceLabel = Add<UILabel>("spPriceLabel", up.buySpWindow.transform);
 		Fill(up, ui.upgradeWindow.transform);
 		foreach (UIUpdateLabel l in new UIUpdateLabel[] { up.spUpdateLabel, up.coinUpdateLabel })
 			l.gameObject.AddComponent<UILabel>();
@@ -317,6 +332,8 @@ public static partial class MainScene
 		stick.AddComponent<UIWidget>();
 		stick.AddComponent<BoxCollider>();
 		input.joystick = stick.AddComponent<Joystick>();
+		input.joystick.fgSprite = Add<UISprite>("fgSprite", stick.transform);
+		input.joystick.fgTrans = input.joystick.fgSprite.transform;
 		Fill(input.joystick, stick.transform);
 		input.critButton = Button("critButton", input.transform);
 		input.runButton = Button("runButton", input.transform);

@@ -107,7 +107,38 @@ namespace Game.Tests
 			Assert.Contains("statisticWindow/damage = " + damage + "\n", output);
 			Assert.Contains("statisticWindow/gain = " + coins + "\n", output);
 			Assert.Contains("statisticWindow/death = 1\n", output);
+			Assert.DoesNotContain("radarLabel", output.Split("> wait 130")[1]);
 			Assert.DoesNotContain("cannot tap", output);
 		}
+
+		// Atk Lv2 needs Atk Lv1: its buy button is off until Atk Lv1 is bought (100 and 500 coins).
+		[Fact]
+		public void ASkillCanBeBoughtOnlyOnceItsPriorSkillIs()
+		{
+			StartProgram start = StartProgram.Saved(new int[0], "cNN\t1000", "skp_0\t2");
+			string output = start.Run("wait 3", "tap monsterButton", "wait 2", "tap upgradeButton", "wait 2",
+				"tap Atk Lv2", "tap buyButton", "wait 1", "show", "tap Atk Lv1", "tap buyButton", "wait 1", "tap Atk Lv2", "tap buyButton", "wait 1", "show", "quit");
+			string[] shows = StartProgram.Shows(output);
+			string save = File.ReadAllText(start.PrefsPath);
+			Assert.Single(Regex.Matches(output, "cannot tap buyButton"));
+			Assert.Contains("upgradeWindow/coinUpdateLabel = 1000\n", shows[0]);
+			Assert.Contains("upgradeWindow/coinUpdateLabel = 400\n", shows[1]);
+			Assert.Contains("\nAtk Lv10\tTrue\n", save);
+			Assert.Contains("\nAtk Lv20\tTrue\n", save);
+		}
+
+		// Without 30 stage stars the endless button shows a notice, which slides away; again on the next tap.
+		[Fact]
+		public void TheEndlessLocksNoticeGoesAwayAfterItsSlideEachTime()
+		{
+			string[] shows = StartProgram.Shows(StartProgram.Saved(new int[0]).Run(
+				StartProgram.Repeat(2, "tap endlessModeButton", "wait 0.2", "show", "wait 3", "show").Prepend("wait 3").Append("quit").ToArray()));
+			for (int i = 0; i < 4; i += 2)
+			{
+				Assert.Contains("endlessNotifyWindow/notice/itemLabel = Get 30 stars in stage mode to unlock", shows[i]);
+				Assert.DoesNotContain("Get 30 stars", shows[i + 1]);
+			}
+		}
+
 	}
 }
