@@ -113,7 +113,8 @@ public static partial class MainScene
 	/// <summary>
 	/// Fills the inspector fields of a script that are still empty with new objects under parent,
 	/// named after the field (array entries after the field and their index), carrying the field's
-	/// component; a field named as a button gets a collider so that it can be tapped. Arrays take
+	/// component; a field named as a button gets a collider so that it can be tapped, a slider a
+	/// widget for its length and a collider so that it can be dragged. Arrays take
 	/// their length from counts (pairs of field name and length), one entry otherwise.
 	/// </summary>
 	static void Fill(MonoBehaviour script, Transform parent, params object[] counts)
@@ -157,6 +158,11 @@ public static partial class MainScene
 			return go.transform;
 		if (type == typeof(UITweener))
 			type = typeof(TweenAlpha);
+		if (type == typeof(UISlider))
+		{
+			go.AddComponent<UISprite>();
+			go.AddComponent<BoxCollider>();
+		}
 		Component c = go.GetComponent(type) ?? go.AddComponent(type);
 		if (c is MonoBehaviour mb && mb.GetType().Assembly == typeof(MainScene).Assembly)
 			Fill(mb, go.transform);

@@ -67,8 +67,11 @@ public class UIProgressBar : MonoBehaviour
 	}
 }
 
+// Dragged by the host (UICamera drags on this object, which needs a collider): a drag along its
+// length, the width of its widget, moves value by as much (0 to 1), raising onChange.
 public class UISlider : UIProgressBar
 {
+	void OnDrag(Vector2 delta) { value += delta.x / GetComponent<UIWidget>().width; }
 }
 
 // Dragged by the host (UICamera.DragStart/DragMove/DragEnd on this object, which needs a collider):

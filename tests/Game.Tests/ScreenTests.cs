@@ -140,5 +140,20 @@ namespace Game.Tests
 			}
 		}
 
+		// A slider is 100 units long: a drag of 25 moves it by a quarter, from 0.5 at first. The next
+		// launch's sliders start at the values saved.
+		[Fact]
+		public void TheSettingsSlidersMoveWithADragAndKeepTheirValuesForTheNextLaunch()
+		{
+			StartProgram start = StartProgram.Saved(new int[0]);
+			start.Run("wait 3", "tap homeSettingButton", "wait 1", "drag soundSlider 25 0", "drag musicSlider -50 0", "quit");
+			string first = File.ReadAllText(start.PrefsPath);
+			start.Run("wait 3", "tap homeSettingButton", "wait 1", "drag soundSlider -50 0", "drag musicSlider 25 0", "quit");
+			string second = File.ReadAllText(start.PrefsPath);
+			Assert.Contains("\nSound\t0.75\n", first);
+			Assert.Contains("\nMusic\t0\n", first);
+			Assert.Contains("\nSound\t0.25\n", second);
+			Assert.Contains("\nMusic\t0.25\n", second);
+		}
 	}
 }
