@@ -107,6 +107,7 @@ namespace Game.Tests
 			Assert.Contains("statisticWindow/damage = " + damage + "\n", output);
 			Assert.Contains("statisticWindow/gain = " + coins + "\n", output);
 			Assert.Contains("statisticWindow/death = 1\n", output);
+			Assert.DoesNotContain("radarLabel", output.Split("> wait 130")[1]);
 			Assert.DoesNotContain("cannot tap", output);
 		}
 
@@ -121,6 +122,51 @@ namespace Game.Tests
 			Assert.Equal(new[] { "Quit/2", "Quit/2", "Quit/2" }, States(output).Split(','));
 			Assert.DoesNotContain("cannot tap", output);
 			Assert.Contains("acheNo_0_0\t0", File.ReadAllText(start.PrefsPath));
+		}
+
+		// Atk Lv2 needs Atk Lv1: its buy button is off until Atk Lv1 is bought (100 and 500 coins).
+		[Fact]
+		public void ASkillCanBeBoughtOnlyOnceItsPriorSkillIs()
+		{
+			StartProgram start = StartProgram.Saved(new int[0], "cNN\t1000", "skp_0\t2");
+			string output = start.Run("wait 3", "tap monsterButton", "wait 2", "tap upgradeButton", "wait 2",
+				"tap Atk Lv2", "tap buyButton", "wait 1", "show", "tap Atk Lv1", "tap buyButton", "wait 1", "tap Atk Lv2", "tap buyButton", "wait 1", "show", "quit");
+			string[] shows = StartProgram.Shows(output);
+			string save = File.ReadAllText(start.PrefsPath);
+			Assert.Single(Regex.Matches(output, "cannot tap buyButton"));
+			Assert.Contains("upgradeWindow/coinUpdateLabel = 1000\n", shows[0]);
+			Assert.Contains("upgradeWindow/coinUpdateLabel = 400\n", shows[1]);
+			Assert.Contains("\nAtk Lv10\tTrue\n", save);
+			Assert.Contains("\nAtk Lv20\tTrue\n", save);
+		}
+
+		// Without 30 stage stars the endless button shows a notice, which slides away; again on the next tap.
+		[Fact]
+		public void TheEndlessLocksNoticeGoesAwayAfterItsSlideEachTime()
+		{
+			string[] shows = StartProgram.Shows(StartProgram.Saved(new int[0]).Run(
+				StartProgram.Repeat(2, "tap endlessModeButton", "wait 0.2", "show", "wait 3", "show").Prepend("wait 3").Append("quit").ToArray()));
+			for (int i = 0; i < 4; i += 2)
+			{
+				Assert.Contains("endlessNotifyWindow/notice/itemLabel = Get 30 stars in stage mode to unlock", shows[i]);
+				Assert.DoesNotContain("Get 30 stars", shows[i + 1]);
+			}
+		}
+
+		// A slider is 100 units long: a drag of 25 moves it by a quarter, from 0.5 at first. The next
+		// launch's sliders start at the values saved.
+		[Fact]
+		public void TheSettingsSlidersMoveWithADragAndKeepTheirValuesForTheNextLaunch()
+		{
+			StartProgram start = StartProgram.Saved(new int[0]);
+			start.Run("wait 3", "tap homeSettingButton", "wait 1", "drag soundSlider 25 0", "drag musicSlider -50 0", "quit");
+			string first = File.ReadAllText(start.PrefsPath);
+			start.Run("wait 3", "tap homeSettingButton", "wait 1", "drag soundSlider -50 0", "drag musicSlider 25 0", "quit");
+			string second = File.ReadAllText(start.PrefsPath);
+			Assert.Contains("\nSound\t0.75\n", first);
+			Assert.Contains("\nMusic\t0\n", first);
+			Assert.Contains("\nSound\t0.25\n", second);
+			Assert.Contains("\nMusic\t0.25\n", second);
 		}
 	}
 }
