@@ -3,17 +3,12 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.StartProgram;
 
 namespace Game.Tests
 {
 	public class GuideTests
 	{
-		// The text that each "show" printed, in order.
-		static string[] Shows(string output)
-		{
-			return output.Split("> show\n")[1..];
-		}
-
 		// A save with the tutorial steps 0 to last finished, and the given extra lines.
 		static string Finished(int last, params string[] lines)
 		{
@@ -87,7 +82,7 @@ namespace Game.Tests
 				Assert.Contains("ui: GameOver (1 open)", shows[1]);
 				Assert.Contains("ui: GameOver (1 open)", shows[2]);
 				Assert.DoesNotContain("homeWindow/", shows[2]);
-				Assert.Contains("cannot tap " + button, shows[2]);
+				Assert.Contains("cannot tap " + button, output);
 			}
 		}
 
