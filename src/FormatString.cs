@@ -29,15 +29,16 @@ public class FormatString {
 	public static string GetFormatNumber<T>(T number) {
 		tmpString = number.ToString();
 		int tmpLength = tmpString.Length;
+		int sign = tmpString[0] == '-' ? 1 : 0;
 		// Digits before the first comma: 1234567 has 7 digits, so 1 leads, giving "1,234,567".
-		// When the length is a multiple of 3, three digits lead.
-		int FirstThreeLength = tmpLength % 3;
+		// When the digit count is a multiple of 3, three digits lead; a minus sign goes before them.
+		int FirstThreeLength = (tmpLength - sign) % 3;
 		if(FirstThreeLength == 0) {
 			FirstThreeLength = 3;
 		}
 		tmpLength--;
 		Clear();
-		int i = 0, a = FirstThreeLength;
+		int i = 0, a = FirstThreeLength + sign;
 		// Stops before the last character, so no comma is written after it.
 		for(; i < tmpLength; ++i) {
 			sb.Append(tmpString[i]);

@@ -19,7 +19,7 @@ public class UILoading : MonoBehaviour
 		isLoading = true;
 	}
 	
-	void OnDiable()
+	void OnDisable()
 	{
 		isLoading = false;
 	}

@@ -19,6 +19,7 @@ public class UIRoundParticle : MonoBehaviour {
 	void Start () {
 		if (Performance.IsLowPhone) {
 			Destroy(gameObject);
+			enabled = false;
 			return;
 		}
 		mTrans = transform;

@@ -52,6 +52,8 @@ public class UISelection : MonoBehaviour {
     // is clamped to the last card.
     if (target > 0) {
       tmp = Mathf.Min(target, maxNum - 1);
+      previous = current;
+      current = tmp;
     }
 
     mCenterOnChild.CenterOn(monsterTrans[tmp]);
@@ -124,14 +126,16 @@ public class UISelection : MonoBehaviour {
   }
 
   /// <summary>
-  /// Hides an arrow at either end, and shows it again only when moving off the end it was hidden
-  /// at. This relies on previous holding the last index.
+  /// Hides an arrow at either end and shows the other; between the ends, shows an arrow again when
+  /// moving off the end it was hidden at. This relies on previous holding the last index.
   /// </summary>
   protected virtual void UpdateButton() {
     if (current == 0) {
       NGUITools.SetActive(prevButton, false);
+      NGUITools.SetActive(nextButton, true);
     } else if (current == maxNum - 1) {
       NGUITools.SetActive(nextButton, false);
+      NGUITools.SetActive(prevButton, true);
     } else if (previous == 0) {
       NGUITools.SetActive(prevButton, true);
     } else if (previous == maxNum - 1) {

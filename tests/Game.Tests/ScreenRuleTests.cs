@@ -223,6 +223,24 @@ namespace Game.Tests
 			Tap("stageReturnButton");
 		}
 
+		// The daily bonus's third day gives Godzzila and leads to the store on its card (the
+		// claim needs the server's day, so the test closes the bonus as the claim does).
+		[Fact]
+		public void TheBonusMonsterOpensTheStoreOnThatMonster()
+		{
+			Tap("bonusButton");
+			Assert.Equal("Bonus", State());
+			scene.Static("UIMain").Instance.CloseBonusWindow(true);
+			EngineLoop.Run(2f, Frame);
+			if (State() == "Sale")
+				Tap("saleReturnButton");
+			Assert.Equal("Monster", State());
+			Assert.Equal(1, (int)scene.Static("UIMain").Instance.monsterController.Current);
+			Assert.Equal("GODZZILRA", Label("nameLabel"));
+			Assert.NotNull(Find("prevButton"));
+			Tap("monsterReturnButton");
+		}
+
 		// A stage won: its target, once it has come up, smashed by the monster's blows (as its
 		// attack strikes a building in reach), each round ending on the results screen.
 		[Fact]
