@@ -203,11 +203,12 @@ public class Army : Vehicle
         prevDirection = curDirection;               //转向前的运动方向
         prevTile = curTile;
 
-        // Only the master chooses a route. The others copy the manager's direction and tile so the
-        // squad stays on one path.
+        // Only the master chooses a route. The others copy the manager's direction and the crossing
+        // the master turned at, so the squad stays on one path.
         if (isMaster) {
             curDirection = Vehicle.GetNextBestDirection(mTrans.position, playerPos, curTile);
             Singleton<ArmyManager>.Instance.UpdateDirection(curDirection);
+            Singleton<ArmyManager>.Instance.UpdateTile(curTile);
         } else {
             curDirection =  Singleton<ArmyManager>.Instance.curDirection;
             curTile =  Singleton<ArmyManager>.Instance.curTile;
@@ -224,9 +225,6 @@ public class Army : Vehicle
         }
 
         curTile = Vehicle.GetNextTile(curTile, curDirection);        //下一个路口
-        // Every soldier writes back the tile it computed, so followers read the latest value
-        // written.
-        Singleton<ArmyManager>.Instance.UpdateTile(curTile);
 
         if (curTile == null) {  //无路可走，死亡
             Despawn(false);

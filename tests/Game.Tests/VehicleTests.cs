@@ -65,6 +65,63 @@ namespace Game.Tests
 			}
 		}
 
+		// A soldier, its turn at the crossing it has reached called as its Update does.
+		class Soldier : Army
+		{
+			public Tile Heading { get { return curTile; } }
+
+			public void Turn(Vector3 playerPos)
+			{
+				typeof(Army).GetMethod("UpdateDirection", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(this, new object[] { playerPos });
+			}
+		}
+
+		static Soldier Spawn(Tile from, Tile to, bool master)
+		{
+			GameObject go = new GameObject("soldier");
+			go.SetActive(false);
+			go.AddComponent<BoxCollider>();
+			Soldier soldier = go.AddComponent<Soldier>();
+			soldier.mAnimation = go.AddComponent<Animation>();
+			soldier.fx = new GameObject("fx");
+			soldier.enabled = false;
+			go.SetActive(true);
+			soldier.Init(from, to, Direction.RIGHT);
+			soldier.isMaster = master;
+			return soldier;
+		}
+
+		// The squad heads for one crossing (as it is spawned); the master turns there first, then a
+		// follower reaching the same crossing takes the same road on to the same next crossing.
+		[Fact]
+		public void ASoldierFollowingTheMasterGoesOnToTheSameNextCrossing()
+		{
+			TileManager manager = Dormant<TileManager>("TileManager");
+			ArmyManager squad = Dormant<ArmyManager>("ArmyManager");
+			try
+			{
+				var tiles = (Dictionary<Vector2, Tile>)typeof(TileManager).GetField("tileDict", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
+				Tile start = Road(tiles, 0, 0, false, true, false, true);
+				Tile crossing = Road(tiles, 1, 0, false, true, false, true);
+				Tile next = Road(tiles, 2, 0, false, true, false, true);
+				Road(tiles, 3, 0, false, true, false, true);
+				squad.UpdateTile(crossing);
+				squad.UpdateDirection(Direction.RIGHT);
+				Soldier master = Spawn(start, crossing, true), follower = Spawn(start, crossing, false);
+				Vector3 player = new Vector3(2000f, 0f, 0f);
+
+				master.Turn(player);
+				follower.Turn(player);
+				Assert.Same(next, master.Heading);
+				Assert.Same(next, follower.Heading);
+			}
+			finally
+			{
+				Object.DestroyImmediate(squad.gameObject);
+				Object.DestroyImmediate(manager.gameObject);
+			}
+		}
+
 		[Fact]
 		public void AHunterTurnsTowardThePlayerOnlyOntoAnOpenRoad()
 		{
