@@ -151,6 +151,7 @@ public class AudioManager : Singleton<AudioManager>
 		}
 		// 如果此Source正在执行Delete Event 将它Cancel掉
 		DeleteFadeOut(source);
+		source.pitch = 1f;
 		return source;
 	}
 	
@@ -218,7 +219,7 @@ public class AudioManager : Singleton<AudioManager>
 		if(delay > 0)
 		{
 			// A DelayIn event gets no target source, while the source above is already claimed but
-			// not played; Update only handles FadeOut, so the delay does nothing yet.
+			// not played; Update only handles FadeOut and FadeIn, so the delay does nothing yet.
 			AudioEvent evt = this.GetAudioEvent();
 			evt.delay = delay;
 			evt.currentTime = delay;
@@ -250,13 +251,13 @@ public class AudioManager : Singleton<AudioManager>
 			{
 				// 如果设置了Fade out
 				float length = clip.length;
-				// Stored as the time remaining before the clip ends. Example: a 10 s clip with
-				// fadeOut 3 gives 7, and volume falls linearly from the start over 7 s.
-				fadeOut = Mathf.Clamp(length - fadeOut, 0f, length);
+				// Counts down the clip's length and fades over its last fadeOut seconds. Example: a
+				// 10 s clip with fadeOut 3 plays 7 s at full volume, then falls linearly over 3 s.
+				fadeOut = Mathf.Clamp(fadeOut, 0f, length);
 				AudioEvent soundEvent = this.GetAudioEvent();
 				soundEvent.delay = 0f;
 				soundEvent.time = fadeOut;
-				soundEvent.currentTime = fadeOut;
+				soundEvent.currentTime = length;
 				soundEvent.type = AudioEventType.FadeOut;
 				soundEvent.targetSource = source;
 				soundEvent.isMusic = true;
@@ -298,8 +299,8 @@ public class AudioManager : Singleton<AudioManager>
 		
 		AudioSource source = this.GetAudioSource();
 		source.clip = clip;
-		// This sets source volume directly and ignores the user's volumeScale.
-		source.volume = volumeScale;
+		// The user's volume; PlayOneShot scales it by the volumeScale parameter.
+		source.volume = this.volumeScale;
 		source.loop = false;
 		source.pitch = pitch;
 		
@@ -355,11 +356,11 @@ public class AudioManager : Singleton<AudioManager>
 			{
 				// 如果设置了Fade out
 				float length = clip.length;
-				fadeOut = Mathf.Clamp(length - fadeOut, 0f, length);
+				fadeOut = Mathf.Clamp(fadeOut, 0f, length);
 				AudioEvent soundEvent = this.GetAudioEvent();
 				soundEvent.delay = 0f;
 				soundEvent.time = fadeOut;
-				soundEvent.currentTime = fadeOut;
+				soundEvent.currentTime = length;
 				soundEvent.type = AudioEventType.FadeOut;
 				soundEvent.targetSource = source;
 				soundEvent.isMusic = false;
@@ -645,18 +646,29 @@ public class AudioManager : Singleton<AudioManager>
 			{
 				if (activeAudioEvent[i].type == AudioEventType.FadeOut)
 				{
-					// Volume tracks remaining time over total time, so a fade started at full
-					// length begins at full volume.
-					activeAudioEvent[i].targetSource.volume = Mathf.Clamp01(activeAudioEvent[i].currentTime / activeAudioEvent[i].time) * this.volumeScale;
+					// Volume tracks remaining time over total time, and is left alone (to a fade in)
+					// until the remaining time falls below it.
+					if (activeAudioEvent[i].currentTime < activeAudioEvent[i].time)
+						activeAudioEvent[i].targetSource.volume = Mathf.Clamp01(activeAudioEvent[i].currentTime / activeAudioEvent[i].time) * this.volumeScale;
 					activeAudioEvent[i].currentTime -= Time.deltaTime;
 					if (activeAudioEvent[i].currentTime <= 0)
 					{
 						activeAudioEvent[i].targetSource.Stop();
 						AudioEvent soundEvent = activeAudioEvent[i];
-						// Removing at i without a step back skips the next event until the next
-						// frame.
-						activeAudioEvent.RemoveAt(i);
+						// Step back so the next event is still handled this frame.
+						activeAudioEvent.RemoveAt(i--);
 						inactiveAudioEvent.Add(soundEvent);
+					}
+				}
+				else if (activeAudioEvent[i].type == AudioEventType.FadeIn)
+				{
+					// Volume rises with elapsed time over total time; the event ends at full volume.
+					activeAudioEvent[i].currentTime += Time.deltaTime;
+					activeAudioEvent[i].targetSource.volume = Mathf.Clamp01(activeAudioEvent[i].currentTime / activeAudioEvent[i].time) * this.volumeScale;
+					if (activeAudioEvent[i].currentTime >= activeAudioEvent[i].time)
+					{
+						inactiveAudioEvent.Add(activeAudioEvent[i]);
+						activeAudioEvent.RemoveAt(i--);
 					}
 				}
 			}
