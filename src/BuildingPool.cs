@@ -4,7 +4,7 @@ public class BuildingPool : ObjectSpawnPool
 {
     void OnDestroy()
     {
-        _instance = null;
+        if (_instance == this) _instance = null;
     }
 
     private static BuildingPool _instance = null;

@@ -47,7 +47,7 @@ public class CharacterFXManager : ObjectSpawnPool {
 	}
 
 	void OnDestroy() {
-		_instance = null;
+		if (_instance == this) _instance = null;
 	}
 
 	public void Destroy() {

@@ -46,7 +46,7 @@ public class FXManager : ObjectSpawnPool {
 	}
 
 	void OnDestroy() {
-		_instance = null;
+		if (_instance == this) _instance = null;
 	}
 
 	/// <summary>

@@ -49,7 +49,7 @@ public class FracturedManager : ObjectSpawnPool {
 
 	void OnDestroy()
 	{
-		_instance = null;
+		if (_instance == this) _instance = null;
 	}
 
 	void Start() {
@@ -95,7 +95,9 @@ public class FracturedManager : ObjectSpawnPool {
 		// After 2.3 s the pieces are frozen again and the building returns to the pool, so one
 		// spawn lasts that long.
 		MovementEffects.Timing.RunCoroutine(MyAction.PluginDelay(2.3f, () => {
-			fracturedExplosion.ResetRigidbody();
+			if (fracturedExplosion != null) {
+				fracturedExplosion.ResetRigidbody();
+			}
 			Despawn(inst); ;
 		}));
 		return inst;

@@ -20,8 +20,8 @@ public class MyAction : MonoBehaviour {
 		callback();
 	}
 
-	public static IEnumerator InnerCondition(bool satisfied, Action callback) {
-		while(!satisfied) {
+	public static IEnumerator InnerCondition(Func<bool> satisfied, Action callback) {
+		while(!satisfied()) {
 			yield return null;
 		}
 		callback();

@@ -68,12 +68,13 @@ public class ObjectPool<T> : MonoBehaviour where T : MonoBehaviour {
 	/// <returns></returns>
 	public T Spawn() {
 		T ret = null;
-		// Reuses the most recently idled instance, otherwise instantiates from the prefab. Nothing
-		// here calls SetActive(true), so a reused instance comes back inactive.
+		// Reuses the most recently idled instance, made active again, otherwise instantiates from
+		// the prefab.
 		if(_despawned.Count > 0) {
 			int last = _despawned.Count - 1;
 			ret = _despawned[last];
 			_despawned.RemoveAt(last);
+			ret.gameObject.SetActive(true);
 		} else {
 			ret = Instantiate(prefab) as T;
 		}
@@ -106,6 +107,7 @@ public class ObjectPool<T> : MonoBehaviour where T : MonoBehaviour {
 			// Only reused instances are moved here. New ones get pos and rot from Instantiate.
 			ret.transform.position = pos;
 			ret.transform.rotation = rot;
+			ret.gameObject.SetActive(true);
 		} else {
 			ret = Instantiate(prefab, pos, rot) as T;
 		}
@@ -138,6 +140,7 @@ public class ObjectPool<T> : MonoBehaviour where T : MonoBehaviour {
 		// index must be below Count. A negative index is ignored.
 		if(index >= 0) {
 			T inst = _spawned[index];
+			inst.gameObject.SetActive(false);
 			_despawned.Add(inst);
 			_spawned.RemoveAt(index);
 		}
@@ -150,6 +153,7 @@ public class ObjectPool<T> : MonoBehaviour where T : MonoBehaviour {
 		// Goes from last to first, so the first-spawned instance ends up last in the idle list and
 		// is reused first.
 		for(int i = _spawned.Count - 1; i >= 0; --i) {
+			_spawned[i].gameObject.SetActive(false);
 			_despawned.Add(_spawned[i]);
 		}
 		_spawned.Clear();
@@ -159,11 +163,12 @@ public class ObjectPool<T> : MonoBehaviour where T : MonoBehaviour {
 	/// Delete instances that are not being used to free memory.
 	/// </summary>
 	public void Release(int index) {
-		// Removes the last index+1 idle entries. With 5 idle and index 1, delIdx is 3, so entries
-		// 4 and 3 go. An index at or above the idle count removes all of them.
+		// Destroys and removes the last index idle entries. With 5 idle and index 1, delIdx is 3, so
+		// entry 4 goes. An index at or above the idle count removes all of them.
 		int delIdx = _despawned.Count - 1 - index;
 		if(delIdx < 0) delIdx = -1;
 		for(int i = _despawned.Count - 1; i > delIdx; --i) {
+			Destroy(_despawned[i].gameObject);
 			_despawned.RemoveAt(i);
 		}
 	}
