@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using UnityEngine;
 
 public class DataReader
@@ -65,9 +66,9 @@ public class DataReader
                             }
                             else
                             {
-                                // Parsing uses the current culture, so decimal separators in the
-                                // table must suit the device culture.
-                                val = Convert.ChangeType(lineArray[index], fiArray[index].FieldType);
+                                // Parsing uses the invariant culture, so decimals in the table
+                                // take a point whatever the device culture.
+                                val = Convert.ChangeType(lineArray[index], fiArray[index].FieldType, CultureInfo.InvariantCulture);
                             }
                         }
                         catch (Exception e)
@@ -220,7 +221,7 @@ public class DataReader
                             }
                             else
                             {
-                                val = Convert.ChangeType(lineArray[index], fiArray[index].FieldType);
+                                val = Convert.ChangeType(lineArray[index], fiArray[index].FieldType, CultureInfo.InvariantCulture);
                             }
                         }
                         catch (Exception e)
@@ -294,7 +295,7 @@ public class DataReader
                             }
                             else
                             {
-                                val = Convert.ChangeType(lineArray[index], fiArray[index].FieldType);
+                                val = Convert.ChangeType(lineArray[index], fiArray[index].FieldType, CultureInfo.InvariantCulture);
                             }
                         }
                         catch (Exception e)

@@ -28,6 +28,26 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void DecimalsWithPointsReadTheSameUnderACommaDecimalLocale()
+		{
+			CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+			comma.NumberFormat.NumberDecimalSeparator = ",";
+			comma.NumberFormat.NumberGroupSeparator = ".";
+			Resources.Register("Test/CommaBuildings", new TextAsset { text = "name,hp,value,cashDrop,fury,wantedLv,special\nA,10,1,0.5,2,1,x\n" });
+			CultureInfo.CurrentCulture = comma;
+			try
+			{
+				Assert.Equal(0.5f, DataReader.LoadTable<BuildingInfo>("Test/CommaBuildings")["A"].cashDrop);
+				Assert.Equal(0.5f, DataReader.LoadList<BuildingInfo>("Test/CommaBuildings", true)[0].cashDrop);
+				Assert.Equal(0.5f, DataReader.LoadTable<string, BuildingInfo>("Test/CommaBuildings")["A"].cashDrop);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+			}
+		}
+
+		[Fact]
 		public void StageTableIsKeyedByStageNumber()
 		{
 			Dictionary<int, StageInfo> stages = DataReader.LoadTable<int, StageInfo>("Data/Stage");
