@@ -40,6 +40,7 @@ public class FXOnTrigger : MonoBehaviour {
 		// Only sets a flag; the shake, effect and sound happen once per frame in LateUpdate
 		// however many contacts occur.
 		if (!GameController.IsPaused &&
+			player != null &&
 			!player.IsNotOnCollision &&
 			!player.IsCanAtk &&
 			other.gameObject.layer == BuildingLayer) {

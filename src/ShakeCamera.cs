@@ -33,7 +33,7 @@ public class ShakeCamera : Singleton<ShakeCamera> {
 
 	private IEnumerator<float> ShakeCoroutine() {
 		// Captured at start and used as the centre of the shake. The last frame, with countTime at
-		// or below 0, lands near this position.
+		// or below 0, lands on this position.
 		originPosition = mTrans.localPosition;
 		Vector3 shakeVal = Vector3.zero;
 		float countTime = shakeTime;
@@ -42,7 +42,7 @@ public class ShakeCamera : Singleton<ShakeCamera> {
 			countTime -= Time.deltaTime;
 			// The offset is scaled by the time left, so the shake fades linearly. With amount 15
 			// and time 0.3, the offset is up to 7.5 at 0.15 s left.
-			shakeVal = originPosition + UnityEngine.Random.insideUnitSphere * shakeAmount * countTime;
+			shakeVal = originPosition + UnityEngine.Random.insideUnitSphere * shakeAmount * Mathf.Max(countTime, 0f);
 			mTrans.localPosition = shakeVal;
 			yield return Timing.WaitForOneFrame;
 		}

@@ -41,9 +41,8 @@ public static class Utils {
     }
 
     public static Vector3 ScreenToWorldPoint(Vector2 touchPos, Vector3 point, Camera camera) {
-        // Uses the magnitude of the viewport coordinates of point, including x and y, as the
-        // screen depth.
-        float dis = Vector3.Distance(Vector3.zero, camera.WorldToViewportPoint(point));
+        // Uses the view depth of point (its viewport z) as the screen depth.
+        float dis = camera.WorldToViewportPoint(point).z;
         Vector3 touch = touchPos;
         touch.z = dis;
         touch = camera.ScreenToWorldPoint(touch);
@@ -51,7 +50,7 @@ public static class Utils {
     }
 
     public static Vector3 ScreenToWorldPoint(Vector2 touchPos, Vector3 point, Camera camera, out float distance) {
-        distance = Vector3.Distance(Vector3.zero, camera.WorldToViewportPoint(point));
+        distance = camera.WorldToViewportPoint(point).z;
         Vector3 touch = touchPos;
         touch.z = distance;
         touch = camera.ScreenToWorldPoint(touch);
