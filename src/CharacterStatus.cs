@@ -408,8 +408,8 @@ public class CharacterStatus : Singleton<CharacterStatus>
         {
             WantedValue = wantedThres[4];
         }
-        // Only one level is gained per call even if a large value passes several thresholds.
-        if (WantedValue >= wantedThres[WantedLevel])
+        // A large value passing several thresholds gains each of their levels in turn.
+        while (WantedLevel < 5 && WantedValue >= wantedThres[WantedLevel])
         {
             WantedLevel++;
             UIStatus.Instance.UpdateWantedLevel(WantedLevel);

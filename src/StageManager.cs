@@ -270,7 +270,8 @@ public class StageManager : Singleton<StageManager>
 			Singleton<UIGuideManager>.Instance.StopAllGuides();
 
 		yield return Timing.WaitForSeconds(2f);
-		Singleton<UIGuideManager>.Instance.StartFourthNodeGuide();
+		if ( Singleton<UIGuideManager>.Instance )
+			Singleton<UIGuideManager>.Instance.StartFourthNodeGuide();
 		Singleton<UIMain>.Instance.GameOver();
 	}
 
