@@ -54,13 +54,13 @@ public class PlayerAnimation : Singleton<PlayerAnimation>
 
 
 		// Only the first two attack clips are configured here; the third gets layer and speed only
-		// for variant 2.
+		// for variants 2 and 3, the ones that play it.
 		for (int i = 0; i < 2; i++) {
 			this.mAnimation[this.attackAnim[i]].layer = 3;
 			this.mAnimation[this.attackAnim[i]].speed = SkillManager.atkAnimSpeed[this.current];
 		}
 
-		if (this.current == 2) {
+		if (this.current == 2 || this.current == 3) {
 			this.mAnimation[this.attackAnim[2]].layer = 3;
 			this.mAnimation[this.attackAnim[2]].speed = SkillManager.atkAnimSpeed[this.current];
 			this.mAnimation[this.furyAnim].speed = SkillManager.furyAnimSpeed[this.current];
@@ -160,7 +160,7 @@ public class PlayerAnimation : Singleton<PlayerAnimation>
 		for (int i = 0; i < 2; i++) {
 			this.mAnimation[attackAnim[i]].speed = SkillManager.atkAnimSpeed[this.current];
 		}
-		if (this.current == 2) {
+		if (this.current == 2 || this.current == 3) {
 			this.mAnimation[attackAnim[2]].speed = SkillManager.atkAnimSpeed[this.current];
 			this.mAnimation[furyAnim].speed = SkillManager.furyAnimSpeed[this.current];
 		}

@@ -24,7 +24,7 @@ public class ShadowManager : MonoBehaviour
 	{
 		mTrans = transform;
 		
-		offset = mTrans.position;
+		offset = mTrans.position - character.position;
 	}
 	
 	void LateUpdate()
