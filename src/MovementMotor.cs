@@ -48,12 +48,12 @@ public class MovementMotor : MonoBehaviour {
 		}
 		// no movement and no facing direction - the object isn't going anywhere.
 		if (faceDir == Vector3.zero) {
-			rigidbody.angularVelocity = Vector3.zero;
+			mRigidbody.angularVelocity = Vector3.zero;
 		} else {
 			rotationAngle = AngleAroundUpAxis(mTrans.forward, faceDir);
 			// Turn rate follows the signed angle, so it slows as the body lines up; e.g. 90
 			// degrees times 0.3 gives 27.
-			rigidbody.angularVelocity = Vector3.up * rotationAngle * turningSmoothing;
+			mRigidbody.angularVelocity = Vector3.up * rotationAngle * turningSmoothing;
 		}
 	}
 	// group运行的时候调用 正常人类跑步的速度 留着了 
