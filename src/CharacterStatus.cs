@@ -530,14 +530,15 @@ public class CharacterStatus : Singleton<CharacterStatus>
                             hpd *= 0.95f;
                         }
 
-                        // The 5% speed boost is set once per 2 second window; SetMaxSpeed is not
-                        // restored in this callback.
+                        // The 5% speed boost is set once per 2 second window and restored at its
+                        // end.
                         if (SkillManager.IsSkillUnlocked("Dex Lv43") && !isSpeedUpForAtk) {
                             isSpeedUpForAtk = true;
                             PlayerController.Instance.SetMaxSpeed(SkillManager.speed[GameController.current] * 1.05f);
                             Timing.RunCoroutine(MyAction.PluginDelay(2f, () =>
                             {
                                 isSpeedUpForAtk = false;
+                                PlayerController.Instance.SetMaxSpeed(SkillManager.speed[GameController.current]);
 
                             }));
                         }

@@ -207,14 +207,17 @@ public class PlayerController : Singleton<PlayerController>
 
     public void Run()
     {
-        runCoroutine = Timing.RunCoroutine(RunCoroutine());
+        if (isRunReady)
+        {
+            runCoroutine = Timing.RunCoroutine(RunCoroutine());
+        }
     }
 
     private IEnumerator<float> RunCoroutine()
     {
-        // Pressing Run while sprinting or on cooldown starts a coroutine that ends at once. A full
-        // cycle is 5 s of sprint plus a 30 s wait, so the next sprint is ready 35 s after the
-        // press.
+        // Run starts this only when a sprint is ready, so a press while sprinting or on cooldown
+        // does nothing and keeps the live sprint's handle. A full cycle is 5 s of sprint plus a
+        // 30 s wait, so the next sprint is ready 35 s after the press.
         if (!isRun && isRunReady)
         {
             isRun = true;
@@ -840,6 +843,7 @@ public class PlayerController : Singleton<PlayerController>
             }
             else
             {
+                isWeak = true;
                 building.Attack(true, isFury);
             }
             return building;
