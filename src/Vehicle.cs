@@ -325,8 +325,9 @@ public class Vehicle : MonoBehaviour {
         float targetRotatAngleY = Mathf.Atan2(direction.x, direction.z) * Mathf.Rad2Deg;
         targetRotatAngleY = Algorithm.ClampAngle(curRotatAngleY, targetRotatAngleY);
         if (isReverse) {
-            // Mirroring the target angle while reversing makes the car steer the opposite way.
-            targetRotatAngleY = -targetRotatAngleY;
+            // Reversing along the direction, the car faces away from it: the target is turned by
+            // 180 and clamped again, so the lerp still takes the short way around.
+            targetRotatAngleY = Algorithm.ClampAngle(curRotatAngleY, targetRotatAngleY + 180);
         }
         mTrans.localRotation = Quaternion.Euler(0, Mathf.Lerp(curRotatAngleY, targetRotatAngleY, Time.deltaTime * turnSpeed), 0);
     }

@@ -17,6 +17,11 @@ namespace Game.Tests
 				curTile = at;
 				return GetRandomNextDirection(heading);
 			}
+
+			public void Reverse(Vector3 way)
+			{
+				LookAt(way, true);
+			}
 		}
 
 		// Awakes the component without enabling it, so it never starts or updates; the box collider is
@@ -132,6 +137,30 @@ namespace Game.Tests
 			// With the left road closed it takes the open road nearest the player's side.
 			Assert.Equal(Direction.FRONT, Vehicle.GetNextBestDirection(at, playerToTheLeft, Road(null, 0, 0, true, true, true, false)));
 			Assert.Equal(Direction.RIGHT, Vehicle.GetNextBestDirection(at, playerToTheLeft, Road(null, 0, 0, false, true, false, false)));
+		}
+
+		// A car backing along a way turns its back to it, the short way round; one frame's turn is
+		// the whole turn here.
+		[Fact]
+		public void ACarReversingTurnsToFaceAwayFromItsWay()
+		{
+			Car car = Dormant<Car>("car");
+			float deltaTime = Time.deltaTime;
+			try
+			{
+				Time.deltaTime = 0.1f;
+				car.turnSpeed = 10f;
+				car.Reverse(Vector3.forward);
+				Assert.Equal(180f, car.transform.localEulerAngles.y, 0.01f);
+				car.transform.localRotation = Quaternion.Euler(0f, 350f, 0f);
+				car.Reverse(Quaternion.Euler(0f, 10f, 0f) * Vector3.forward);
+				Assert.Equal(190f, car.transform.localEulerAngles.y, 0.01f);
+			}
+			finally
+			{
+				Time.deltaTime = deltaTime;
+				Object.DestroyImmediate(car.gameObject);
+			}
 		}
 
 		[Fact]
