@@ -31,6 +31,7 @@ public class NonHostileVehicle : Vehicle
 		if (!isTurning) {
 			// A car blocked ahead waits in place instead of steering round.
 			if (!IsVehicleInFront()) {
+				stuckTime = 0;
 				mTrans.Translate(0, 0, speed * Time.deltaTime);
 				if (curTile != null) {
 					switch (curDirection) {
