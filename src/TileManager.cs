@@ -422,6 +422,8 @@ public class TileManager : Singleton<TileManager>
     /// </summary>
     public void ResetData()
     {
+        // A LoadTile still running would go on over the cleared tiles beside the new one.
+        TileCoroutineManager.KillCoroutinesOnInstance();
         IsInit = false;
         IsUpdating = true;
         isUnloading = true;
@@ -1414,12 +1416,12 @@ public class TileManager : Singleton<TileManager>
                             {
                                 // Replaces the major building in place. GenSpecBuilding reads the
                                 // old ID from activeSpecDict to clear its notice, so it must run
-                                // before the Remove below. curTargetID is not updated on this
-                                // path.
+                                // before the Remove below.
                                 DespawnBuildingOnly(majorLoc, 1);
                                 GenSpecBuilding(majorLoc, 1, stageTargetID);
 
                                 curTargetIndex = majorLoc;
+                                curTargetID = activeSpecDict[curTargetIndex];
                                 activeSpecDict.Remove(curTargetIndex);
                                 curTargetPosition = new Vector3((curTargetIndex.x + 0.5f) * tileSize, 0, (curTargetIndex.y + 0.5f) * tileSize);
                                 result = SetStageTarget(stageTargetIndex, stageTargetID);

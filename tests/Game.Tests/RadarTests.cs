@@ -25,6 +25,19 @@ namespace Game.Tests
 			Assert.DoesNotContain("radarLabel", shows[2]);
 		}
 
+		// Stage 5 wants a nuclear plant and none stands far enough off, so one is raised as the
+		// target in place of another building. Walking off until that tile unloads takes its
+		// notice along: one nuke is left, the one the radar names next.
+		[Fact]
+		public void ATargetRaisedInPlaceOfABuildingLeavesTheRadarWithItsTile()
+		{
+			string output = StartProgram.Saved(new int[0], "rate\tTrue", "curStg\t5").Run("wait 3", "tap stageModeButton", "wait 2", "tap item2",
+				"wait 5", "show", "joystick 100 0 6", "joystick 100 0 6", "joystick 100 0 4", "show", "quit");
+			string[] shows = StartProgram.Shows(output);
+			Assert.Contains("radarLabel = Target at (225, -75)  hospitals 2, nukes 1,", shows[0]);
+			Assert.Contains("radarLabel = Target at (75, 75)  hospitals 1, nukes 1,", shows[1]);
+		}
+
 		// Notices are kept by their tile corner on the ground: TileManager raises them at y 0 and
 		// moves them with building positions at y 0.5. Police warnings count each car once.
 		[Fact]

@@ -90,6 +90,19 @@ namespace Game.Tests
 			Assert.Contains("monster: King Kang at (-360.6, 0.0, 360.6)", shows[1]);
 		}
 
+		// Home pressed as the monster walks off the first tiles, while the next ones still load:
+		// the city loads afresh from the start under the loading screen, and home shows only then.
+		[Fact]
+		public void HomeWhileTilesLoadWaitsUnderTheLoadingScreenForTheFreshCity()
+		{
+			string[] shows = Shows(Saved(new int[0], "stgSta\t30").Run("wait 3", "tap endlessModeButton", "wait 4", "joystick 100 0 6.35",
+				"tap pauseButton", "tap homeButtonOnPause", "wait 1", "show", "wait 3", "show", "quit"));
+
+			Assert.Contains("game: Paused", shows[0]);
+			Assert.DoesNotContain("ui: Home", shows[0]);
+			Assert.Contains("ui: Home (1 open)", shows[1]);
+		}
+
 		// An endless round lost: the monster smashes what it walks up to, rages twice (the first
 		// time on the fury guide, step 5 left undone, which fills the gauge at the first fall),
 		// then stands where the second rage left it, with the police, the rocket trucks and the
