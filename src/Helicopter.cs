@@ -96,7 +96,7 @@ public class Helicopter : Vehicle
 				}
 				else
 				{
-					//face player
+					//turn away from the player
 					LookAt(dir, true);
 					
 					//still check stuck

@@ -159,6 +159,7 @@ const float shootInterval = 4f;
 						return;
 					}
 				} else {
+					stuckTime = 0;
 					// It speeds up at 100 units per second until reaching normalSpeed.
 					if (speed < normalSpeed) speed += Time.deltaTime * 100;
 					
