@@ -125,7 +125,7 @@ namespace Game.Tests
 			Smash(script, 6, "joystick -65 76 2", "joystick -64 77 0.8");
 			Smash(script, 7, "joystick -18 -98 2");
 			Smash(script, 6, "joystick -52 -85 1.2");
-			Smash(script, 8, "joystick 38 -92 0.7");
+			Smash(script, 10, "joystick 38 -92 0.7");
 			script.AddRange(new[] { "wait 1", "tap furyButton", "wait 14", "show", "wait 100", "show", "tap homeButtonOnGameOver", "wait 3", "show", "quit" });
 			StartProgram start = Saved(new[] { 5 }, "stgSta\t30");
 			string output = start.Run(script.ToArray());
