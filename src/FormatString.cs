@@ -32,20 +32,20 @@ public class FormatString {
 		int sign = tmpString[0] == '-' ? 1 : 0;
 		// Digits before the first comma: 1234567 has 7 digits, so 1 leads, giving "1,234,567".
 		// When the digit count is a multiple of 3, three digits lead; a minus sign goes before them.
-		int FirstThreeLength = (tmpLength - sign) % 3;
-		if(FirstThreeLength == 0) {
-			FirstThreeLength = 3;
+		int firstGroupLength = (tmpLength - sign) % 3;
+		if(firstGroupLength == 0) {
+			firstGroupLength = 3;
 		}
 		tmpLength--;
 		Clear();
-		int i = 0, a = FirstThreeLength + sign;
+		int i = 0, untilComma = firstGroupLength + sign;
 		// Stops before the last character, so no comma is written after it.
 		for(; i < tmpLength; ++i) {
 			sb.Append(tmpString[i]);
-			a--;
-			if(a == 0) {
+			untilComma--;
+			if(untilComma == 0) {
 				sb.Append(comma);
-				a = 3;
+				untilComma = 3;
 			}
 		}
 		sb.Append(tmpString[tmpLength]);

@@ -96,8 +96,8 @@ public class ObjectSpawnPool : MonoBehaviour {
 		while(pool.Count > 0) {
 			// Despawns from the end so the index stays valid as Count shrinks. The loop ends when
 			// nothing is spawned.
-			Transform first = pool[pool.Count - 1];
-			pool.Despawn(first);
+			Transform last = pool[pool.Count - 1];
+			pool.Despawn(last);
 		}
 	}
 

@@ -368,7 +368,7 @@ public class Platform : Singleton<Platform>
 			currentActivity.Call("setNotification");
 	    }
 	}
-	public static void CancleNotification()
+	public static void CancelNotification()
 	{
 		if (null != currentActivity)
 	    {

@@ -1565,7 +1565,7 @@ public class UIMain : Singleton<UIMain>
 		if (!GameData.IsFirstLogin)
 		{
             if (GameData.GetNotification())
-                Platform.CancleNotification();
+                Platform.CancelNotification();
 		}
 		else
 			GameData.SetFirstLogin();

@@ -62,7 +62,7 @@ public class UISetting : MonoBehaviour {
       notificationLabel.text = OFF_STR;
       // Turning notifications off also cancels the ones already scheduled. Turning them on
       // schedules nothing here.
-      Platform.CancleNotification();
+      Platform.CancelNotification();
     } else {
       GameData.SetNotification(true);
       notificationLabel.text = ON_STR;

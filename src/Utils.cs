@@ -61,7 +61,7 @@ public static class Utils {
         return Mathf.Round(val * 100.0f) / 100.0f;
     }
 
-    public static float Get3Deciaml(float val) {
+    public static float Get3Decimal(float val) {
         return Mathf.Round(val * 1000.0f) / 1000.0f;
     }
 
@@ -85,7 +85,7 @@ public static class Utils {
     /// Maps x from [x0, x1] onto [y0, y1] and clamps outside it. For example, (0, 10, 5, 0, 100)
     /// gives 50. If x0 equals x1, k divides by zero.
     /// </summary>
-    public static float Liner(float x0, float x1, float x, float y0, float y1) {
+    public static float Linear(float x0, float x1, float x, float y0, float y1) {
         if (x > x1) {
             return y1;
         } else if (x < x0) {
