@@ -23,7 +23,7 @@ public class DataReader
         Dictionary<string, T> dictionary = new Dictionary<string, T>();
         using (StringReader sr = new StringReader(textAsset.text))
         {
-            string type = string.Empty;
+            string line = string.Empty;
             // Only the first line is skipped; a data row placed there is lost.
             if (hasTitle)            // skip title
             {
@@ -34,9 +34,9 @@ public class DataReader
             // A row is accepted only when its cell count equals the field count exactly, so a
             // comma inside a cell or a trailing comma rejects the whole row.
             int maxCount = fiArray.Length;
-            while ((type = sr.ReadLine()) != null)
+            while ((line = sr.ReadLine()) != null)
             {
-                string[] lineArray = type.Split(separator);
+                string[] lineArray = line.Split(separator);
                 if (lineArray.Length == maxCount)
                 {
                     // default(T) is always null under the class constraint, so a fresh instance is
@@ -110,16 +110,16 @@ public class DataReader
         Dictionary<string, string> dictionary = new Dictionary<string, string>();
         using (StringReader sr = new StringReader(textAsset.text))
         {
-            string type = string.Empty;
+            string line = string.Empty;
             if (hasTitle)            // skip title
             {
                 sr.ReadLine();
             }
 
             int maxCount = 2;
-            while ((type = sr.ReadLine()) != null)
+            while ((line = sr.ReadLine()) != null)
             {
-                string[] lineArray = type.Split(separator);
+                string[] lineArray = line.Split(separator);
                 if (lineArray.Length == maxCount)
                 {
                     // Cells are not trimmed here, unlike the typed loaders, so spaces stay in keys
@@ -166,8 +166,7 @@ public class DataReader
     {
         // LoadList returns null for a missing file, and list.Count then throws in LoadTable.
         List<T> list = LoadList<T>(fileName, hasTitle);
-        Dictionary<string, T> table = LoadTable<T>(list, keyName);
-        return table;
+        return LoadTable<T>(list, keyName);
     }
 
     /// <summary>
@@ -185,7 +184,7 @@ public class DataReader
         List<T> list = new List<T>();
         using (StringReader sr = new StringReader(textAsset.text))
         {
-            string type = string.Empty;
+            string line = string.Empty;
             if (hasTitle)            // skip title
             {
                 sr.ReadLine();
@@ -193,9 +192,9 @@ public class DataReader
 
             FieldInfo[] fiArray = typeof(T).GetFields();
             int maxCount = fiArray.Length;
-            while ((type = sr.ReadLine()) != null)
+            while ((line = sr.ReadLine()) != null)
             {
-                string[] lineArray = type.Split(separator);
+                string[] lineArray = line.Split(separator);
                 if (lineArray.Length == maxCount)
                 {
                     T t = default(T);
@@ -259,7 +258,7 @@ public class DataReader
         Dictionary<T1, T2> dictionary = new Dictionary<T1, T2>();
         using (StringReader sr = new StringReader(textAsset.text))
         {
-            string type = string.Empty;
+            string line = string.Empty;
             if (hasTitle)            // skip title
             {
                 sr.ReadLine();
@@ -267,9 +266,9 @@ public class DataReader
 
             FieldInfo[] fiArray = typeof(T2).GetFields();
             int maxCount = fiArray.Length;
-            while ((type = sr.ReadLine()) != null)
+            while ((line = sr.ReadLine()) != null)
             {
-                string[] lineArray = type.Split(separator);
+                string[] lineArray = line.Split(separator);
                 if (lineArray.Length == maxCount)
                 {
                     T2 t = default(T2);

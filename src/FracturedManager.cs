@@ -59,12 +59,12 @@ public class FracturedManager : ObjectSpawnPool {
 			return;
 		}
 
-		GameObject fracturedResouce;
+		GameObject fracturedResource;
 		Transform fracturedObject;
 		for (int i = 0; i < prefabName.Length; i++) {
-			fracturedResouce = Resources.Load("FracturedObject/" + prefabName[i]) as GameObject;
-			if (fracturedResouce != null) {
-				fracturedObject = fracturedResouce.transform;
+			fracturedResource = Resources.Load("FracturedObject/" + prefabName[i]) as GameObject;
+			if (fracturedResource != null) {
+				fracturedObject = fracturedResource.transform;
 				fracturedDict.Add(prefabName[i], fracturedObject);
 				CreatePrefabPool(fracturedObject, preloadAmount);
 			}
@@ -98,7 +98,7 @@ public class FracturedManager : ObjectSpawnPool {
 			if (fracturedExplosion != null) {
 				fracturedExplosion.ResetRigidbody();
 			}
-			Despawn(inst); ;
+			Despawn(inst);
 		}));
 		return inst;
 	}
