@@ -173,8 +173,7 @@ public class AudioManager : Singleton<AudioManager>
 	
 	private AudioClip LoadAsset(string assetName)
 	{
-		AudioClip clip = Resources.Load("Audio/sfx/" + assetName) as AudioClip;
-		return clip;
+		return Resources.Load("Audio/sfx/" + assetName) as AudioClip;
 	}
 	
 	#endregion
@@ -507,7 +506,7 @@ public class AudioManager : Singleton<AudioManager>
 		this.isPaused = true;
 		for (int i = 0; i < mAudioSourceList.Count; i++)
 		{
-			// 此Source работает
+			// 此Source正在播放
 			if (mAudioSourceList[i].isPlaying && mAudioSourceList[i].loop)
 			{
 				mAudioSourceState[i] = true;            // 保存状态
@@ -607,7 +606,7 @@ public class AudioManager : Singleton<AudioManager>
 		}
 	}
 
-	public void CanCelDelay()
+	public void CancelDelay()
 	{
 		int i = 0;
 		// Index advances only when nothing is removed, so the element after each removal isn't
