@@ -126,8 +126,7 @@ public class CharacterFXManager : ObjectSpawnPool {
 		if (rot == Quaternion.identity) {
 			rot = fxDict[fxName].rotation;
 		}
-		Transform inst = Spawn(fxDict[fxName], position, rot);
-		return inst;
+		return Spawn(fxDict[fxName], position, rot);
 	}
 
 	public Transform Spawn(string prefabName, Vector3 position) {

@@ -120,8 +120,7 @@ public class FXManager : ObjectSpawnPool {
 		if (rot == Quaternion.identity) {
 			rot = fxDict[fxName].rotation;
 		}
-		Transform inst = Spawn(fxDict[fxName], position, rot);
-		return inst;
+		return Spawn(fxDict[fxName], position, rot);
 	}
 
 	public Transform Spawn(string prefabName, Vector3 position) {

@@ -23,7 +23,7 @@ public class FrameRate : MonoBehaviour {
 		// 58 frames in 1.02 s show "FPS:56.9".
 		if(Time.realtimeSinceStartup >= nextTime) {
 			curTime = Time.realtimeSinceStartup;
-			fps = (float)frame / (curTime - prevTime);
+			fps = frame / (curTime - prevTime);
 			frame = 0;
 			prevTime = curTime;
 			nextTime = prevTime+interval;
