@@ -327,7 +327,7 @@ public class PlayerController : Singleton<PlayerController>
 
             if (isRaycast)
             {
-                Vector3 centerDirection = character.forward * (float)characterStatus.AtkRange;
+                Vector3 centerDirection = character.forward * characterStatus.AtkRange;
                 Vector3 leftDirection = (character.rotation * new Vector3(-25, 0, characterStatus.AtkRange));
                 Vector3 rightDirection = character.rotation * new Vector3(25, 0, characterStatus.AtkRange);	
                 
@@ -372,7 +372,7 @@ public class PlayerController : Singleton<PlayerController>
                 }
                 else
                 {
-                    Building s = Attack(hit.collider.transform, characterStatus.IsFury);
+                    Building hitBuilding = Attack(hit.collider.transform, characterStatus.IsFury);
                     if (isWeak)
                     {
                         if (!characterStatus.IsFury && curState != PlayerState.Walking)
@@ -394,7 +394,7 @@ public class PlayerController : Singleton<PlayerController>
                                 // Buildings under 40 tall always get animation 0, except for
                                 // character 1. Character 2 picks from 1 and 2, and every other
                                 // character picks from 0 and 1.
-                                if (s != null && s.Height < 40f && current != 1)
+                                if (hitBuilding != null && hitBuilding.Height < 40f && current != 1)
                                 {
                                     playerAnim.Attack(0);
                                 }
