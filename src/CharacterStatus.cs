@@ -215,7 +215,7 @@ public class CharacterStatus : Singleton<CharacterStatus>
             int i = 0;
             // WantedLevel is the index of the first threshold above the start value, e.g. 300
             // gives level 2; 1000 or more leaves i at 5.
-            for(; i < 5; i++)
+            for(; i < maxWnatedLevel; i++)
             {
                 if(WantedValue < wantedThres[i])
                 {
@@ -223,9 +223,9 @@ public class CharacterStatus : Singleton<CharacterStatus>
                     break;
                 }
             }
-            if (i >= 5)
+            if (i >= maxWnatedLevel)
             {
-                WantedLevel = 5;
+                WantedLevel = maxWnatedLevel;
                 VehicleManager.Instance.SetMaxHelicopter(3);
                 VehicleManager.Instance.SetMaxFighter(2);
             }
@@ -409,7 +409,7 @@ public class CharacterStatus : Singleton<CharacterStatus>
             WantedValue = wantedThres[4];
         }
         // A large value passing several thresholds gains each of their levels in turn.
-        while (WantedLevel < 5 && WantedValue >= wantedThres[WantedLevel])
+        while (WantedLevel < maxWnatedLevel && WantedValue >= wantedThres[WantedLevel])
         {
             WantedLevel++;
             UIStatus.Instance.UpdateWantedLevel(WantedLevel);
@@ -658,7 +658,7 @@ public class CharacterStatus : Singleton<CharacterStatus>
     public float GetFuryProgress()
     {
         // Fp runs from 0 to maxFp, so this gives 0 to 1.
-        return Fp / 100.0f;
+        return Fp / (float)maxFp;
     }
 
     /// <summary>
