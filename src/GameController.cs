@@ -217,9 +217,7 @@ public class GameController : Singleton<GameController>
 				CharacterFXManager.Instance.Destroy();
 
 
-			GameObject tempGO = monster;
-			
-			DestroyImmediate( tempGO );
+			DestroyImmediate( monster );
 			
 			previous = current;
 			current = index;
