@@ -9,7 +9,7 @@ public class StageManager : Singleton<StageManager>
 	
 	const int maxTarget = 3;
 	
-	int[] targetID = new int[3] { -1, -1, -1 };
+	int[] targetID = new int[ maxTarget ] { -1, -1, -1 };
 	
 	float[] targetHP = new float[ maxTarget ];
 
