@@ -11,7 +11,7 @@ public class CharacterStatus : Singleton<CharacterStatus>
     //交给UI的成员
     public const int maxFp = 100;
     private const int maxWantedValue = 500;
-    public const int maxWnatedLevel = 5;
+    public const int maxWantedLevel = 5;
 
     private int current;
     //怒气的加成
@@ -215,7 +215,7 @@ public class CharacterStatus : Singleton<CharacterStatus>
             int i = 0;
             // WantedLevel is the index of the first threshold above the start value, e.g. 300
             // gives level 2; 1000 or more leaves i at 5.
-            for(; i < maxWnatedLevel; i++)
+            for(; i < maxWantedLevel; i++)
             {
                 if(WantedValue < wantedThres[i])
                 {
@@ -223,9 +223,9 @@ public class CharacterStatus : Singleton<CharacterStatus>
                     break;
                 }
             }
-            if (i >= maxWnatedLevel)
+            if (i >= maxWantedLevel)
             {
-                WantedLevel = maxWnatedLevel;
+                WantedLevel = maxWantedLevel;
                 VehicleManager.Instance.SetMaxHelicopter(3);
                 VehicleManager.Instance.SetMaxFighter(2);
             }
@@ -409,7 +409,7 @@ public class CharacterStatus : Singleton<CharacterStatus>
             WantedValue = wantedThres[4];
         }
         // A large value passing several thresholds gains each of their levels in turn.
-        while (WantedLevel < maxWnatedLevel && WantedValue >= wantedThres[WantedLevel])
+        while (WantedLevel < maxWantedLevel && WantedValue >= wantedThres[WantedLevel])
         {
             WantedLevel++;
             UIStatus.Instance.UpdateWantedLevel(WantedLevel);
