@@ -201,7 +201,7 @@ public class CameraManager : Singleton<CameraManager> {
 		} else {
 			mCamera.fieldOfView = targetSize;
 		}
-		mTrans.position = basePos + GetCiclePoint(radius, 0f);
+		mTrans.position = basePos + GetCirclePoint(radius, 0f);
 		mTrans.LookAt(centerPos);
 
 		// Waits until 0.2 s before the transition ends.
@@ -216,7 +216,7 @@ public class CameraManager : Singleton<CameraManager> {
 			// from the centre and 100 units above it.
 			delta = countTime * 360;
 			
-			mTrans.position = basePos + GetCiclePoint(radius, delta);
+			mTrans.position = basePos + GetCirclePoint(radius, delta);
 			mTrans.LookAt(centerPos);
 			yield return Timing.WaitForOneFrame;
 		}
@@ -253,7 +253,7 @@ public class CameraManager : Singleton<CameraManager> {
 	/// <param name="radius">circle radius</param>
 	/// <param name="deltaInDeg">the point and center's angle in degree</param>
 	/// <returns>Point in circle border</returns>
-	private Vector3 GetCiclePoint(float radius, float deltaInDeg) {
+	private Vector3 GetCirclePoint(float radius, float deltaInDeg) {
 		float deltaInRad = deltaInDeg * Mathf.Deg2Rad;
 		// The orbit is in the x/z plane. 0 degrees lies on +x and 90 degrees on +z.
 		return new Vector3(radius * Mathf.Cos(deltaInRad), 0, radius * Mathf.Sin(deltaInRad));

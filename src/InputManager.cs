@@ -58,7 +58,7 @@ public class InputManager : Singleton<InputManager>
 
 	public void EnableJoystick()
 	{
-		joystick.EnableJosystick();
+		joystick.EnableJoystick();
 	}
 
 	public void DisableJoystick()

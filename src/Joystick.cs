@@ -225,7 +225,7 @@ public class Joystick : MonoBehaviour {
 	}
 
 	// To use other function in side control 
-	public void EnableJosystick() {
+	public void EnableJoystick() {
 		// Both enable and disable centre the knob, so no stale axis survives a change of state.
 		if (!isEnabled) {
 			ResetJoystick();

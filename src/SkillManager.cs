@@ -49,7 +49,7 @@ public class SkillManager : MonoBehaviour {
     public static float[] hpExtraPercent = new float[] { 0, 0.05f, 0, 0 };
     public static float[] attack = new float[4];
     public static float[] attackExtra = new float[4];
-    public static float[] attackExtraPrecent = new float[] { 0.05f, 0.06f, 0.15f, 0.2f };
+    public static float[] attackExtraPercent = new float[] { 0.05f, 0.06f, 0.15f, 0.2f };
     public static float[] speed = new float[4];
     public static float[] speedExtra = new float[4];
     public static float speedScaler = 1f;
@@ -177,7 +177,7 @@ public class SkillManager : MonoBehaviour {
         {
             // The percentage applies to the current attack, so it must run after UpdateMonsterData
             // for monster 0. Example: attack 200 at 0.05 adds 10.
-            attackExtra[0] = Mathf.RoundToInt(attack[0] * attackExtraPrecent[0]);
+            attackExtra[0] = Mathf.RoundToInt(attack[0] * attackExtraPercent[0]);
             attack[0] += attackExtra[0];
         });
         actionDict[name]();
@@ -234,7 +234,7 @@ public class SkillManager : MonoBehaviour {
         name = "Atk Lv11";
         AddAction(name, () =>
         {
-            attackExtra[1] = Mathf.RoundToInt(attack[1] * attackExtraPrecent[1]);
+            attackExtra[1] = Mathf.RoundToInt(attack[1] * attackExtraPercent[1]);
             attack[1] += attackExtra[1];
         });
         actionDict[name]();
@@ -257,7 +257,7 @@ public class SkillManager : MonoBehaviour {
         name = "Atk Lv12";
         AddAction(name, () =>
         {
-            attackExtra[2] = Mathf.RoundToInt(attack[2] * attackExtraPrecent[2]);
+            attackExtra[2] = Mathf.RoundToInt(attack[2] * attackExtraPercent[2]);
             attack[2] += attackExtra[2];
         });
         actionDict[name]();
@@ -294,7 +294,7 @@ public class SkillManager : MonoBehaviour {
         name = "Atk Lv13";
         AddAction(name, () =>
         {
-            attackExtra[3] = Mathf.RoundToInt(attack[3] * attackExtraPrecent[3]);
+            attackExtra[3] = Mathf.RoundToInt(attack[3] * attackExtraPercent[3]);
             attack[3] += attackExtra[3];
         });
         actionDict[name]();
@@ -367,7 +367,7 @@ public class SkillManager : MonoBehaviour {
         }
     }
 
-    public static void SetMonster3IngoreArmyAtk()
+    public static void SetMonster3IgnoreArmyAtk()
     {
         IsIgnoreArmyAtk = false;
         if (GameController.current == 3 && IsSkillUnlocked(Def23))
@@ -384,6 +384,6 @@ public class SkillManager : MonoBehaviour {
     {
         SetMonster1LivingSmashy();
         SetMonster3LivingSmashy();
-        SetMonster3IngoreArmyAtk();
+        SetMonster3IgnoreArmyAtk();
     }
 }
