@@ -220,8 +220,8 @@ public class UIAchievement : UISelection
 		
 		AchievementProgress[] achievementProgress = GameData.achievementProgress[current];
 		
-		int num = 0;
-		int threshold = 0;
+		int achievementIndex = 0;
+		int rewardAmount = 0;
 		
 		for(int i=0; i<achievementNum; ++i)
 		{
@@ -241,12 +241,12 @@ public class UIAchievement : UISelection
 			
 			progress[i].value = achievementProgress[i].Progress;
 			
-			num = achievementProgress[i].No;
-			description[i].text = achievementDescription[num];
-			threshold = achievementThreshold[current][num, 1];
-			rewardLabel[i].text = threshold.ToString();
-			logo[i].spriteName = spriteName[num];
-			if(threshold == 1)
+			achievementIndex = achievementProgress[i].No;
+			description[i].text = achievementDescription[achievementIndex];
+			rewardAmount = achievementThreshold[current][achievementIndex, 1];
+			rewardLabel[i].text = rewardAmount.ToString();
+			logo[i].spriteName = spriteName[achievementIndex];
+			if(rewardAmount == 1)
 				rewardSprite[i].spriteName = rewardSpriteName[1];
 			else
 				rewardSprite[i].spriteName = rewardSpriteName[0];
