@@ -38,8 +38,8 @@ public class UIAchievementTiming : Singleton<UIAchievementTiming>
 	public static void RefreshAchievement()
 	{
 		// A negative time left means the reset moment has passed.
-		bool isInEffectivePeriod = (GetTimeLeft() < 0);
-		if(isInEffectivePeriod)
+		bool isResetDue = (GetTimeLeft() < 0);
+		if(isResetDue)
 			AddLimitedTime();
 			
 		// Finds the slots holding achievements 0 and 1 (online-time goals) after sorting; these
@@ -61,7 +61,7 @@ public class UIAchievementTiming : Singleton<UIAchievementTiming>
 				}
 			}
 			
-			if(isInEffectivePeriod)
+			if(isResetDue)
 			{
 				GameData.SetAchievementProgress(ci, targetIndex[0], 0);
 				GameData.SetAchievementClaim(ci, targetIndex[0], false);
@@ -76,7 +76,7 @@ public class UIAchievementTiming : Singleton<UIAchievementTiming>
 			
 			for(int i=0; i<UIAchievement.achievementNum; ++i)
 			{
-				if(isInEffectivePeriod && UIAchievement.isRefreshable[p[i].No])
+				if(isResetDue && UIAchievement.isRefreshable[p[i].No])
 				{
 					if(p[i].Claimed)
 						GameData.SetAchievementClaim(ci, i, false);
@@ -99,7 +99,7 @@ public class UIAchievementTiming : Singleton<UIAchievementTiming>
 	
 	private void SetLimitedTime()
 	{
-		UIAchievementTiming.limitedTime = System.DateTime.Today.Ticks + FIXED_POINT_TICKS + 864000000000L;
+		UIAchievementTiming.limitedTime = System.DateTime.Today.Ticks + FIXED_POINT_TICKS + TimeSpan.TicksPerDay;
 		PreviewLabs.PlayerPrefs.SetLong(LIMITED_TIME, UIAchievementTiming.limitedTime);
 		if(isFirst)
 		{
@@ -110,14 +110,13 @@ public class UIAchievementTiming : Singleton<UIAchievementTiming>
 	
 	private static void AddLimitedTime()
 	{
-		UIAchievementTiming.limitedTime += ((System.DateTime.Now.Ticks - UIAchievementTiming.limitedTime) / 864000000000L + 1) * 864000000000L;
+		UIAchievementTiming.limitedTime += ((System.DateTime.Now.Ticks - UIAchievementTiming.limitedTime) / TimeSpan.TicksPerDay + 1) * TimeSpan.TicksPerDay;
 		PreviewLabs.PlayerPrefs.SetLong(LIMITED_TIME, UIAchievementTiming.limitedTime);
 	}
 	
 	private static int GetTimeLeft()
 	{
 		// Seconds until the reset; the int cast bounds this to about 68 years.
-		int result = (int)((limitedTime - System.DateTime.Now.Ticks) / TimeSpan.TicksPerSecond);
-		return result;
+		return (int)((limitedTime - System.DateTime.Now.Ticks) / TimeSpan.TicksPerSecond);
 	}
 }
