@@ -287,8 +287,8 @@ public class UIMission : Singleton<UIMission> {
                         break;
                     case 10:
                         // Vehicle count subtracts military and adds police to destroyedCar.
-                        int tmp = cs.destroyedCar - cs.destroyedMilitary + cs.destroyedPolice;
-                        CheckProgress(index, tmp, condition);
+                        int vehicleCount = cs.destroyedCar - cs.destroyedMilitary + cs.destroyedPolice;
+                        CheckProgress(index, vehicleCount, condition);
                         break;
                     case 11:
                         CheckProgress(index, cs.destroyedArmy, condition);
