@@ -47,16 +47,16 @@ public class UISelection : MonoBehaviour {
   }
 
   public virtual void Init(bool isResetIndex, int target = -1) {
-    int tmp = current;
+    int index = current;
     // Only a positive target moves the start card; 0 and -1 both keep the current index. The index
     // is clamped to the last card.
     if (target > 0) {
-      tmp = Mathf.Min(target, maxNum - 1);
+      index = Mathf.Min(target, maxNum - 1);
       previous = current;
-      current = tmp;
+      current = index;
     }
 
-    mCenterOnChild.CenterOn(monsterTrans[tmp]);
+    mCenterOnChild.CenterOn(monsterTrans[index]);
     InitAnim();
     UpdateButton();
     UpdateDetail();
