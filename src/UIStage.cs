@@ -18,7 +18,7 @@ public class UIStage : MonoBehaviour {
   /// <summary>
   /// Three star sprites per slot, one per stage mission.
   /// </summary>
-  private UISprite[,] starSprite = new UISprite[maxNum, 3];
+  private UISprite[,] starSprite = new UISprite[maxNum, UIMission.missionNum];
   private GameObject[] unlockGo = new GameObject[maxNum];
   private UILabel[] unlockLabel = new UILabel[maxNum];
 
@@ -54,21 +54,21 @@ public class UIStage : MonoBehaviour {
     // to restore the scroll position.
     previous = 0;
     
-    Transform tmpTrans;
+    Transform childTrans;
     for (int i = 0; i < maxNum; i++) {
       itemTrans[i] = parent.GetChild(i);
       stageLabel[i] = itemTrans[i].FindChild(stageStr).GetComponent<UILabel>();
       frontTex[i] = itemTrans[i].FindChild(frontStr).GetComponent<UITexture>();
 
-      tmpTrans = itemTrans[i].FindChild(starBgStr);
-      starGo[i] = tmpTrans.gameObject;
-      starSprite[i, 0] = tmpTrans.FindChild(star1Str).GetComponent<UISprite>();
-      starSprite[i, 1] = tmpTrans.FindChild(star2Str).GetComponent<UISprite>();
-      starSprite[i, 2] = tmpTrans.FindChild(star3Str).GetComponent<UISprite>();
+      childTrans = itemTrans[i].FindChild(starBgStr);
+      starGo[i] = childTrans.gameObject;
+      starSprite[i, 0] = childTrans.FindChild(star1Str).GetComponent<UISprite>();
+      starSprite[i, 1] = childTrans.FindChild(star2Str).GetComponent<UISprite>();
+      starSprite[i, 2] = childTrans.FindChild(star3Str).GetComponent<UISprite>();
 
-      tmpTrans = itemTrans[i].FindChild(unlockStr);
-      unlockGo[i] = tmpTrans.gameObject;
-      unlockLabel[i] = tmpTrans.FindChild(labelStr).GetComponent<UILabel>();
+      childTrans = itemTrans[i].FindChild(unlockStr);
+      unlockGo[i] = childTrans.gameObject;
+      unlockLabel[i] = childTrans.FindChild(labelStr).GetComponent<UILabel>();
 
       UIEventListener.Get(itemTrans[i].gameObject).onClick += OnClickStageButton;
     }
@@ -99,15 +99,15 @@ public class UIStage : MonoBehaviour {
   }
 
   private void UpdateState(int index, int realIndex) {
-    int tmp = realIndex + 1;
-    stageLabel[index].text = tmp.ToString();
+    int stageNo = realIndex + 1;
+    stageLabel[index].text = stageNo.ToString();
 
     // Stages up to curStage are unlocked and show mission stars; later ones show the star count
     // needed to unlock them, looked up by 1-based stage number.
     if (realIndex <= curStage) {
       NGUITools.SetActive(unlockGo[index], false);
       NGUITools.SetActive(starGo[index], true);
-      for (int i = 0; i < 3; i++) {
+      for (int i = 0; i < UIMission.missionNum; i++) {
         if (GameData.stageMissionState[realIndex, i]) {
           starSprite[index, i].spriteName = UIMission.starStr[1];
         } else {
@@ -117,7 +117,7 @@ public class UIStage : MonoBehaviour {
     } else {
       NGUITools.SetActive(starGo[index], false);
       NGUITools.SetActive(unlockGo[index], true);
-      unlockLabel[index].text = DataManager.stageDict[tmp].unlockStar.ToString();
+      unlockLabel[index].text = DataManager.stageDict[stageNo].unlockStar.ToString();
     }
 
     // The current stage gets tex[0], locked stages the tex[1] overlay, and other unlocked stages
