@@ -71,9 +71,9 @@ public class UIUpgrade : MonoBehaviour {
   public void LoadData() {
     if (!isDataLoaded[current]) {
       isDataLoaded[current] = true;
-      int length1 = current * 15;
-      int length2 = length1 + 15;
-      for (int i = length1; i < length2; i++) {
+      int start = current * 15;
+      int end = start + 15;
+      for (int i = start; i < end; i++) {
         if (skillButton[i] != null) {
           UIEventListener.Get(skillButton[i]).onClick += OnClickSkillButton;
           skillSprite[i] = skillButton[i].GetComponent<UISprite>();
@@ -232,10 +232,10 @@ public class UIUpgrade : MonoBehaviour {
 
     // A reset costs 2000 coins; without them the window closes and the coin shop opens instead.
     if (GameData.coinNum >= 2000) {
-      int length1 = current * 15;
-      int length2 = length1 + 15;
+      int start = current * 15;
+      int end = start + 15;
       string skillName;
-      for (int i = length1; i < length2; i++) {
+      for (int i = start; i < end; i++) {
         if (skillButton[i] != null) {
           skillName = skillButton[i].name + current;
           if (DataManager.unlockedDict[skillName]) {
@@ -258,7 +258,7 @@ public class UIUpgrade : MonoBehaviour {
       SetCurrentSkill();
       // Grays skills whose prerequisites were just relocked. No skill turns white here, since a
       // reset only locks.
-      for (int i = length1; i < length2; i++) {
+      for (int i = start; i < end; i++) {
         if (skillButton[i] != null && !IsAllPriorUnlocked(skillButton[i].name)) {
           skillSprite[i].color = Color.gray;
         }
@@ -333,9 +333,9 @@ public class UIUpgrade : MonoBehaviour {
   }
 
   private void UpdateUI() {
-    int length1 = current * 15;
-    int length2 = length1 + 15;
-    for (int i = length1; i < length2; i++) {
+    int start = current * 15;
+    int end = start + 15;
+    for (int i = start; i < end; i++) {
       if (skillButton[i] != null) {
         if (skillSprite[i].color == Color.gray) {
           if (IsAllPriorUnlocked(skillButton[i].name)) {
