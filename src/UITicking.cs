@@ -65,8 +65,6 @@ public class UITicking : MonoBehaviour {
         }
         fg.fillAmount = progress;
         countTime = 0f;
-
-        fg.fillAmount = progress;
       }
     }
   }
