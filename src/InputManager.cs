@@ -63,7 +63,7 @@ public class InputManager : Singleton<InputManager>
 
 	public void DisableJoystick()
 	{
-		joystick.DisableJosystick();
+		joystick.DisableJoystick();
 	}
 
 	public void ResetNGUIJoystick()

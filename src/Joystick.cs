@@ -233,7 +233,7 @@ public class Joystick : MonoBehaviour {
 		}
 	}
 	
-	public void DisableJosystick() {
+	public void DisableJoystick() {
 		if (isEnabled) {
 			isEnabled = false;
 			ResetJoystick();

@@ -41,7 +41,7 @@ public class UIStatus : Singleton<UIStatus> {
       NGUITools.SetActive(wantedLvGo[i], true);
     }
     // Assumes exactly five wanted-level icons; stars above the current level are hidden.
-    for (int i = Singleton<CharacterStatus>.Instance.WantedLevel; i < 5; i++) {
+    for (int i = Singleton<CharacterStatus>.Instance.WantedLevel; i < CharacterStatus.maxWantedLevel; i++) {
       NGUITools.SetActive(wantedLvGo[i], false);
     }
     NGUITools.SetActive(playGuideBg, false);
