@@ -103,7 +103,7 @@ protected override void Awake() {
 		_pos.y -= 0.5f*10;
 		Missile _m = MissileManager.Instance.Spawn(fxType, _pos, Quaternion.Euler(0, mTrans.eulerAngles.y, 0));
 		// Missile speed follows the current level's speed entry scaled by 1.2.
-		_m.Init(_pos, targetPos, SkillManager.speed[(int) GameController.current] * 1.2f, damage, true, false);
+		_m.Init(_pos, targetPos, SkillManager.speed[GameController.current] * 1.2f, damage, true, false);
 	}
 	
 	/// <summary>

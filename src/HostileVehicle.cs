@@ -189,7 +189,7 @@ const float shootInterval = 4f;
 		// compass; it keeps the old direction if the tile's tag at that index is set, otherwise it
 		// leaves.
 		if (Mathf.Abs(curDirection - prevDirection) == 2) {
-			if (curTile.tileTag[(int)curDirection]) curDirection = prevDirection;
+			if (curTile.tileTag[curDirection]) curDirection = prevDirection;
 			else {
 				Despawn(false);
 				return;
@@ -229,7 +229,7 @@ const float shootInterval = 4f;
 		isInRange = false;
 		
 		// maxSpeed matches the level's speed times 1.2, the same scale as the fighter's missiles.
-		maxSpeed = SkillManager.speed[(int)GameController.current] * 1.2f;
+		maxSpeed = SkillManager.speed[GameController.current] * 1.2f;
 	}
 	
 	void ShootMissile(Vector3 playerPos) {

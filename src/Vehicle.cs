@@ -27,8 +27,8 @@ public class Vehicle : MonoBehaviour {
 
     protected Tile prevTile;
     protected Tile curTile;
-    protected int prevDirection = (int)Direction.FRONT;
-    protected int curDirection = (int)Direction.FRONT;
+    protected int prevDirection = Direction.FRONT;
+    protected int curDirection = Direction.FRONT;
     protected bool isCrashed = false;                   // if car was crashed by missile from player first time
     protected bool isTurning = false;                   // if vehicle is turning
     protected Vector3 headstockPos;                     // raycast source position of vehicle
@@ -63,16 +63,16 @@ public class Vehicle : MonoBehaviour {
         // exactly on its index.
         Vector2 tilePos = new Vector2(Mathf.RoundToInt(curTile.position.x / 150), Mathf.RoundToInt(curTile.position.z / 150));
         switch (direction) {
-            case (int)Direction.BACK:
+            case Direction.BACK:
                 tilePos.y--;
                 break;
-            case (int)Direction.RIGHT:
+            case Direction.RIGHT:
                 tilePos.x++;
                 break;
-            case (int)Direction.FRONT:
+            case Direction.FRONT:
                 tilePos.y++;
                 break;
-            case (int)Direction.LEFT:
+            case Direction.LEFT:
                 tilePos.x--;
                 break;
         }
@@ -89,17 +89,17 @@ public class Vehicle : MonoBehaviour {
         int index = 0;
 
         Quad<bool> tileTag = curTile.tileTag;
-        if (tileTag.x && curDirection != (int)Direction.FRONT) {
-            possibleDirections[index++] = (int)Direction.BACK;
+        if (tileTag.x && curDirection != Direction.FRONT) {
+            possibleDirections[index++] = Direction.BACK;
         }
-        if (tileTag.y && curDirection != (int)Direction.LEFT) {
-            possibleDirections[index++] = (int)Direction.RIGHT;
+        if (tileTag.y && curDirection != Direction.LEFT) {
+            possibleDirections[index++] = Direction.RIGHT;
         }
-        if (tileTag.z && curDirection != (int)Direction.BACK) {
-            possibleDirections[index++] = (int)Direction.FRONT;
+        if (tileTag.z && curDirection != Direction.BACK) {
+            possibleDirections[index++] = Direction.FRONT;
         }
-        if (tileTag.w && curDirection != (int)Direction.RIGHT) {
-            possibleDirections[index++] = (int)Direction.LEFT;
+        if (tileTag.w && curDirection != Direction.RIGHT) {
+            possibleDirections[index++] = Direction.LEFT;
         }
 
         // The upper bound of the int overload of Random.Range is exclusive, so only the filled
@@ -171,16 +171,16 @@ public class Vehicle : MonoBehaviour {
         // This is reached only when no side scored, meaning the tile has no open side.
         int index = 0;
         if (tileTag.x) {
-            directionTags[index++] = (int)Direction.BACK;
+            directionTags[index++] = Direction.BACK;
         }
         if (tileTag.y) {
-            directionTags[index++] = (int)Direction.RIGHT;
+            directionTags[index++] = Direction.RIGHT;
         }
         if (tileTag.z) {
-            directionTags[index++] = (int)Direction.FRONT;
+            directionTags[index++] = Direction.FRONT;
         }
         if (tileTag.w) {
-            directionTags[index++] = (int)Direction.LEFT;
+            directionTags[index++] = Direction.LEFT;
         }
 
         return directionTags[UnityEngine.Random.Range(0, index)];
@@ -349,10 +349,10 @@ public class Vehicle : MonoBehaviour {
         bool isGiveWay = false;
 
         switch (curDirection) {
-            case (int)Direction.BACK:
+            case Direction.BACK:
                 targetPos = intersectionPos + new Vector3(-roadOffset, 0, -turnWidth);
                 targetRotation = 180;
-                if (prevDirection == (int)Direction.LEFT) {
+                if (prevDirection == Direction.LEFT) {
                     // Each give-way case is a left turn across the oncoming lane. Its control
                     // point sits at the crossing centre, which gives a wider arc. The other cases
                     // cut the corner near the inner lane point.
@@ -363,10 +363,10 @@ public class Vehicle : MonoBehaviour {
                 }
                 break;
 
-            case (int)Direction.RIGHT:
+            case Direction.RIGHT:
                 targetPos = intersectionPos + new Vector3(turnWidth, 0, -roadOffset);
                 targetRotation = 90;
-                if (prevDirection == (int)Direction.BACK) {
+                if (prevDirection == Direction.BACK) {
                     isGiveWay = true;
                     midPos = intersectionPos;
                 } else {
@@ -374,10 +374,10 @@ public class Vehicle : MonoBehaviour {
                 }
                 break;
 
-            case (int)Direction.FRONT:
+            case Direction.FRONT:
                 targetPos = intersectionPos + new Vector3(roadOffset, 0, turnWidth);
                 targetRotation = 0;
-                if (prevDirection == (int)Direction.RIGHT) {
+                if (prevDirection == Direction.RIGHT) {
                     isGiveWay = true;
                     midPos = intersectionPos;
                 } else {
@@ -385,11 +385,11 @@ public class Vehicle : MonoBehaviour {
                 }
                 break;
 
-            case (int)Direction.LEFT:
+            case Direction.LEFT:
                 targetPos = intersectionPos + new Vector3(-turnWidth, 0, roadOffset);
                 targetRotation = 270;
 
-                if (prevDirection == (int)Direction.FRONT) {
+                if (prevDirection == Direction.FRONT) {
                     isGiveWay = true;
                     midPos = intersectionPos;
                 } else {
@@ -471,24 +471,24 @@ public class Vehicle : MonoBehaviour {
         float rotation = 0;
 
         switch (direction) {
-            case (int)Direction.BACK:
+            case Direction.BACK:
                 // Each car is shifted roadOffset to the right of its heading into its lane,
                 // matching the lane points used in TurnVehicle.
                 offset = new Vector3(-roadOffset, 0, 0);
                 rotation = 180;
                 break;
 
-            case (int)Direction.RIGHT:
+            case Direction.RIGHT:
                 offset = new Vector3(0, 0, -roadOffset);
                 rotation = 90;
                 break;
 
-            case (int)Direction.FRONT:
+            case Direction.FRONT:
                 offset = new Vector3(roadOffset, 0, 0);
                 rotation = 0;
                 break;
 
-            case (int)Direction.LEFT:
+            case Direction.LEFT:
                 offset = new Vector3(0, 0, roadOffset);
                 rotation = 270;
                 break;
