@@ -298,7 +298,7 @@ public partial class VehicleManager : Singleton<VehicleManager> {
           instance.gameObject.SetActive(true);
           inactiveNonHostile.RemoveAt(last);
         } else {
-          inst = Instantiate(nonHostilePrefab[index]) as NonHostileVehicle;
+          inst = Instantiate(nonHostilePrefab[index]);
           activeNonHostile.Add(inst);
           instance = inst.transform;
           instance.parent = vehicleRoot;
@@ -350,7 +350,7 @@ public partial class VehicleManager : Singleton<VehicleManager> {
               index = Random.Range(3, 5);
               break;
           }
-          inst = Instantiate(hostilePrefab[index]) as HostileVehicle;
+          inst = Instantiate(hostilePrefab[index]);
           activeHostile.Add(inst);
           instance = inst.transform;
           instance.parent = vehicleRoot;
@@ -456,7 +456,7 @@ public partial class VehicleManager : Singleton<VehicleManager> {
       instance.gameObject.SetActive(true);
       inactiveArmy.RemoveAt(last);
     } else {
-      inst = Instantiate(armyPrefab) as Army;
+      inst = Instantiate(armyPrefab);
       activeArmy.Add(inst);
       instance = inst.transform;
       instance.parent = vehicleRoot;
@@ -480,7 +480,7 @@ public partial class VehicleManager : Singleton<VehicleManager> {
       instance.gameObject.SetActive(true);
       inactiveDeadArmy.RemoveAt(last);
     } else {
-      instance = Instantiate(deadArmyPrefab) as Transform;
+      instance = Instantiate(deadArmyPrefab);
     }
     instance.parent = vehicleRoot;
     instance.position = pos;
@@ -509,7 +509,7 @@ public partial class VehicleManager : Singleton<VehicleManager> {
       instance.gameObject.SetActive(true);
       inactiveHelicopter.RemoveAt(last);
     } else {
-      inst = Instantiate(helicopterPrefab) as Helicopter;
+      inst = Instantiate(helicopterPrefab);
       activeHelicopter.Add(inst);
       instance = inst.transform;
       instance.parent = vehicleRoot;
@@ -537,7 +537,7 @@ public partial class VehicleManager : Singleton<VehicleManager> {
       instance.gameObject.SetActive(true);
       inactiveFighter.RemoveAt(last);
     } else {
-      inst = Instantiate(fighterPrefab) as Fighter;
+      inst = Instantiate(fighterPrefab);
       activeFighter.Add(inst);
       instance = inst.transform;
     }
