@@ -734,8 +734,8 @@ public class Building : MonoBehaviour
                 // The map is a grid of 150-unit tiles, each split in quadrants; target is the
                 // nearest tile corner and index is the quadrant, and e.g. x 160, z 80 gives tile
                 // (1,1) with t1 0.07 and t2 -0.47, index 0.
-                float tileX_50 = vec2.x / 150f;
-                float tileY_50 = vec2.y / 150f;
+                float tileX_50 = vec2.x / TileManager.tileSize;
+                float tileY_50 = vec2.y / TileManager.tileSize;
 
                 Vector2 target = new Vector2(Mathf.FloorToInt(tileX_50 + 0.5f), Mathf.FloorToInt(tileY_50 + 0.5f));
 

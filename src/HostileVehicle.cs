@@ -23,7 +23,7 @@ const float shootInterval = 4f;
 	
 	public float range = 150f;
 	
-	float shootTime = 4f;
+	float shootTime = shootInterval;
 	Vector3 dir = Vector3.zero;
 	Vector3 localPos = Vector3.zero;
 	

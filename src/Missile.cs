@@ -28,8 +28,8 @@ public class Missile : FXSystem {
 	/// then the player on layer 12 within 5; then the ground; then the end of the flight.
 	/// </summary>
 	protected override bool IsFinished() {
-		if (Physics.CheckSphere(mTrans.position, 3f, 1 << 9)) {
-			Collider[] cols = Physics.OverlapSphere(mTrans.position, 6f, 1 << 9);
+		if (Physics.CheckSphere(mTrans.position, 3f, PlayerController.buildingLayerMask)) {
+			Collider[] cols = Physics.OverlapSphere(mTrans.position, 6f, PlayerController.buildingLayerMask);
 			for (int i = 0; i < cols.Length; i++) {
 				Building building = cols[i].GetComponent<Building>();
 				if (building != null) {
@@ -46,7 +46,7 @@ public class Missile : FXSystem {
 			}
 			return true;
 		}
-		if (Physics.CheckSphere(mTrans.position, 5f, 1 << 12)) {
+		if (Physics.CheckSphere(mTrans.position, 5f, PlayerController.playerLayerMask)) {
 			Singleton<AudioManager>.Instance.PlaySound(AudioManager.BOOM);
 			Singleton<CharacterStatus>.Instance.UpdateHp(-damage);
 			if (!Performance.IsLowPhone) {

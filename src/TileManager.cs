@@ -1440,13 +1440,13 @@ public class TileManager : Singleton<TileManager>
 
     /// <summary>
     /// Marks every building of the target's buildingType within 80 units of a point 20 units above
-    /// the target. 1 &lt;&lt; 9 limits the search to physics layer 9. maxTargetNum counts only for
+    /// the target, on the building layer only. maxTargetNum counts only for
     /// the two SpecId values named below; a count of zero drops the special and returns false.
     /// </summary>
     bool SetEndlessTarget(int targetID)
     {
         Vector3 sphereCenter = curTargetPosition + new Vector3(0f, 20f, 0f);
-        Collider[] neighbours = Physics.OverlapSphere(sphereCenter, 80f, 1 << 9);
+        Collider[] neighbours = Physics.OverlapSphere(sphereCenter, 80f, PlayerController.buildingLayerMask);
         if (neighbours.Length == 0)
         {
             RemoveSpecBuilding(curTargetIndex);
@@ -1481,7 +1481,7 @@ public class TileManager : Singleton<TileManager>
     bool SetStageTarget(int targetIndex, int targetID)
     {
         Vector3 sphereCenter = curTargetPosition + new Vector3(0f, 20f, 0f);
-        Collider[] neighbours = Physics.OverlapSphere(sphereCenter, 80f, 1 << 9);
+        Collider[] neighbours = Physics.OverlapSphere(sphereCenter, 80f, PlayerController.buildingLayerMask);
         if (neighbours.Length == 0)
         {
             RemoveSpecBuilding(curTargetIndex);

@@ -22,7 +22,7 @@ public class Vehicle : MonoBehaviour {
     public static int vehicleLayerMask = 1 << 11;               // layer value of vehicle
     public static int armyLayerMask = 1 << 16;                  // layer value of army
     public static int livingLayerMask = vehicleLayerMask | armyLayerMask;   // any living layer mask
-    public static int blockLayerMask = ((1 << 9) | (1 << 10)) | vehicleLayerMask;
+    public static int blockLayerMask = PlayerController.buildingOrnamentLayerMask | vehicleLayerMask;
     protected bool isHostile = false;
 
     protected Tile prevTile;
@@ -49,7 +49,7 @@ public class Vehicle : MonoBehaviour {
         // 150 is the full tile size (twice tileOffset), so this rounds a world position to the
         // nearest tile index. For example, x = 220 gives 1.47, which rounds to column 1. Height is
         // ignored.
-        Vector2 buildingPos = new Vector2(Mathf.RoundToInt(pos.x / 150), Mathf.RoundToInt(pos.z / 150));
+        Vector2 buildingPos = new Vector2(Mathf.RoundToInt(pos.x / TileManager.tileSize), Mathf.RoundToInt(pos.z / TileManager.tileSize));
         return TileManager.Instance.GetTile(buildingPos);
     }
 
@@ -61,7 +61,7 @@ public class Vehicle : MonoBehaviour {
         
         // The neighbour is found from the tile's own centre, so the rounding here always lands
         // exactly on its index.
-        Vector2 tilePos = new Vector2(Mathf.RoundToInt(curTile.position.x / 150), Mathf.RoundToInt(curTile.position.z / 150));
+        Vector2 tilePos = new Vector2(Mathf.RoundToInt(curTile.position.x / TileManager.tileSize), Mathf.RoundToInt(curTile.position.z / TileManager.tileSize));
         switch (direction) {
             case Direction.BACK:
                 tilePos.y--;
@@ -192,7 +192,7 @@ public class Vehicle : MonoBehaviour {
         Vector3 direction = playerPos - startPos;
         float length = direction.magnitude;
         // Only layer 9 blocks the line of sight. Vehicles and other layers do not hide the player.
-        return !(Physics.Raycast(startPos, direction, length, 1 << 9));
+        return !(Physics.Raycast(startPos, direction, length, PlayerController.buildingLayerMask));
     }
 
     // Is building in front of vehicle
