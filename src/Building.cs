@@ -730,17 +730,17 @@ public class Building : MonoBehaviour
                     }
                 }
 
-                Vector2 vec2 = pos.ToVector2xz();
+                Vector2 flatPos = pos.ToVector2xz();
                 // The map is a grid of 150-unit tiles, each split in quadrants; target is the
                 // nearest tile corner and index is the quadrant, and e.g. x 160, z 80 gives tile
                 // (1,1) with t1 0.07 and t2 -0.47, index 0.
-                float tileX_50 = vec2.x / TileManager.tileSize;
-                float tileY_50 = vec2.y / TileManager.tileSize;
+                float tileX = flatPos.x / TileManager.tileSize;
+                float tileY = flatPos.y / TileManager.tileSize;
 
-                Vector2 target = new Vector2(Mathf.FloorToInt(tileX_50 + 0.5f), Mathf.FloorToInt(tileY_50 + 0.5f));
+                Vector2 target = new Vector2(Mathf.FloorToInt(tileX + 0.5f), Mathf.FloorToInt(tileY + 0.5f));
 
-                float t1 = tileX_50 - target.x;
-                float t2 = tileY_50 - target.y;
+                float t1 = tileX - target.x;
+                float t2 = tileY - target.y;
 
                 int index = 0;
                 // Per the braces, the target check, tile removal and the corner shift run only in

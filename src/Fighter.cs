@@ -101,9 +101,9 @@ protected override void Awake() {
 		Vector3 _pos = mTrans.position;
 		//move missile under
 		_pos.y -= 0.5f*10;
-		Missile _m = MissileManager.Instance.Spawn(fxType, _pos, Quaternion.Euler(0, mTrans.eulerAngles.y, 0));
+		Missile missile = MissileManager.Instance.Spawn(fxType, _pos, Quaternion.Euler(0, mTrans.eulerAngles.y, 0));
 		// Missile speed follows the current level's speed entry scaled by 1.2.
-		_m.Init(_pos, targetPos, SkillManager.speed[GameController.current] * 1.2f, damage, true, false);
+		missile.Init(_pos, targetPos, SkillManager.speed[GameController.current] * 1.2f, damage, true, false);
 	}
 	
 	/// <summary>

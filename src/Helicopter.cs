@@ -161,8 +161,8 @@ public class Helicopter : Vehicle
 	public void Init(Vector3 playerPos) {
 		Reset();
 		
-		Vector3 temp = playerPos - mTrans.position;
-		mTrans.rotation = Quaternion.Euler(0, Mathf.Atan2(temp.x, temp.z) * Mathf.Rad2Deg, 0);
+		Vector3 toPlayer = playerPos - mTrans.position;
+		mTrans.rotation = Quaternion.Euler(0, Mathf.Atan2(toPlayer.x, toPlayer.z) * Mathf.Rad2Deg, 0);
 		
 		// The shooting effects are turned off on spawn; Shoot turns them back on once the player
 		// is in range.

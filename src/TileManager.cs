@@ -1232,8 +1232,8 @@ public class TileManager : Singleton<TileManager>
                         IntPoint p = grassArray[tileType, rotType][i];
                         Transform grassTrans = buildingManager.Spawn(lawnPrefab[p.x], bpos + new Vector3(0f, 0.2f, 0f), Quaternion.Euler(0f, p.y, 0f));
                         tileDict[tileCenter].grassTrans[i] = grassTrans;
-                        int index2 = Random.value <= 0.5f ? 0 : 1;
-                        Transform tree = buildingManager.Spawn(ornamentPrefab[index2], bpos + new Vector3(-21f, 0.5f, 0f));
+                        int treeIndex = Random.value <= 0.5f ? 0 : 1;
+                        Transform tree = buildingManager.Spawn(ornamentPrefab[treeIndex], bpos + new Vector3(-21f, 0.5f, 0f));
                         tileDict[tileCenter].treeTrans[i] = tree;
                     }
                 }

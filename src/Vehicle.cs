@@ -49,8 +49,8 @@ public class Vehicle : MonoBehaviour {
         // 150 is the full tile size (twice tileOffset), so this rounds a world position to the
         // nearest tile index. For example, x = 220 gives 1.47, which rounds to column 1. Height is
         // ignored.
-        Vector2 buildingPos = new Vector2(Mathf.RoundToInt(pos.x / TileManager.tileSize), Mathf.RoundToInt(pos.z / TileManager.tileSize));
-        return TileManager.Instance.GetTile(buildingPos);
+        Vector2 tilePos = new Vector2(Mathf.RoundToInt(pos.x / TileManager.tileSize), Mathf.RoundToInt(pos.z / TileManager.tileSize));
+        return TileManager.Instance.GetTile(tilePos);
     }
 
     // get neighbour tile

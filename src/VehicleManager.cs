@@ -398,7 +398,7 @@ public partial class VehicleManager : Singleton<VehicleManager> {
       position = tile.position + new Vector3(0f, 0.2f, 0f);
       Tile startTile = null;
       int curDirection = -1;
-      int ddA = -1;
+      int headingSign = -1;
       curDirection = Vehicle.GetNextBestDirection(position, playerPos, tile);
       startTile = Vehicle.GetNextTile(tile, curDirection);
       if (startTile == null) {
@@ -416,7 +416,7 @@ public partial class VehicleManager : Singleton<VehicleManager> {
       bool isAnormalRotation = false;
       for (count = 0; count < maxArmyCount; count++) {
         if (count == 0) {
-          GetArmyInitPositionOffset(curDirection, out offset, out rotation, out ddA);
+          GetArmyInitPositionOffset(curDirection, out offset, out rotation, out headingSign);
           // This is true when rotation is 0° or 180° (an even multiple of 90°), so the column is
           // laid out along Z; otherwise it is laid out along X.
           if (((rotation / 90f) % 2f) == 0f) {
@@ -425,10 +425,10 @@ public partial class VehicleManager : Singleton<VehicleManager> {
         }
         if (isAnormalRotation) {
           // Units are spaced 8 units apart starting one slot ahead of the offset; for example with
-          // ddA=1, unit 0 is at +8, unit 1 at 0 and unit 2 at -8.
-          armyPosition = position + offset + new Vector3(0f, 0f, ddA * (1 - count) * 8f);
+          // headingSign=1, unit 0 is at +8, unit 1 at 0 and unit 2 at -8.
+          armyPosition = position + offset + new Vector3(0f, 0f, headingSign * (1 - count) * 8f);
         } else {
-          armyPosition = position + offset + new Vector3(ddA * (1 - count) * 8f, 0f, 0f);
+          armyPosition = position + offset + new Vector3(headingSign * (1 - count) * 8f, 0f, 0f);
         }
 
         inst = SpawnArmyInstance(armyPosition, rotation, tile, startTile, curDirection);

@@ -7,30 +7,30 @@ public partial class VehicleManager {
 
   /// <summary>
   /// The squad's lane offset and yaw for a direction, as Vehicle.SetInitPositionOffset gives a car
-  /// with Army's roadOffset. ddA is the sign of the heading along the column's axis (+1 for FRONT
-  /// and RIGHT), so unit 0, laid 8 ahead along ddA, leads the column.
+  /// with Army's roadOffset. headingSign is the sign of the heading along the column's axis (+1
+  /// for FRONT and RIGHT), so unit 0, laid 8 ahead along headingSign, leads the column.
   /// </summary>
-  void GetArmyInitPositionOffset(int direction, out Vector3 offset, out float rotation, out int ddA) {
+  void GetArmyInitPositionOffset(int direction, out Vector3 offset, out float rotation, out int headingSign) {
     switch (direction) {
       case Direction.BACK:
         offset = new Vector3(-armyRoadOffset, 0f, 0f);
         rotation = 180f;
-        ddA = -1;
+        headingSign = -1;
         break;
       case Direction.RIGHT:
         offset = new Vector3(0f, 0f, -armyRoadOffset);
         rotation = 90f;
-        ddA = 1;
+        headingSign = 1;
         break;
       case Direction.FRONT:
         offset = new Vector3(armyRoadOffset, 0f, 0f);
         rotation = 0f;
-        ddA = 1;
+        headingSign = 1;
         break;
       default:  // Direction.LEFT
         offset = new Vector3(0f, 0f, armyRoadOffset);
         rotation = 270f;
-        ddA = -1;
+        headingSign = -1;
         break;
     }
   }
