@@ -136,9 +136,8 @@ public class Missile : FXSystem {
 	/// The yaw of the final leg, from the control point to the target, in degrees around Y.
 	/// </summary>
 	private float GetTargetRotation() {
-		Vector3 temp = endPoint - midPoint;
-		float angle = Mathf.Atan2(temp.x, temp.z) * Mathf.Rad2Deg;
-		return angle;
+		Vector3 lastLeg = endPoint - midPoint;
+		return Mathf.Atan2(lastLeg.x, lastLeg.z) * Mathf.Rad2Deg;
 	}
 
 	void Despawn() {

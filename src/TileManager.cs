@@ -1304,8 +1304,7 @@ public class TileManager : Singleton<TileManager>
             return false;
         }
         bool result = false;
-        int n = activeSpecDict.Count;
-        if (n > 0)
+        if (activeSpecDict.Count > 0)
         {
             Vector3 curPos = Singleton<PlayerController>.Instance.character.position;
             if (!GameController.IsStageMode)

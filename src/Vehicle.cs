@@ -534,14 +534,12 @@ public class Vehicle : MonoBehaviour {
     public static Vector3 GetTargetPos(Vector3 playerPos) {
         // The target height depends only on the map, not on the player's actual y.
         playerPos.y = 0;
-        Vector3 targetPos = playerPos + new Vector3(0, missileHeight[GameController.current], 0);
-        return targetPos;
+        return playerPos + new Vector3(0, missileHeight[GameController.current], 0);
     }
 
     // get missile target position
     public static Vector3 GetTargetPos(Vector3 playerPos, float increase) {
         playerPos.y = 0;
-        Vector3 targetPos = playerPos + new Vector3(0, missileHeight[GameController.current] + increase, 0);
-        return targetPos;
+        return playerPos + new Vector3(0, missileHeight[GameController.current] + increase, 0);
     }
 }
