@@ -1232,8 +1232,8 @@ public class TileManager : Singleton<TileManager>
                         IntPoint p = grassArray[tileType, rotType][i];
                         Transform grassTrans = buildingManager.Spawn(lawnPrefab[p.x], bpos + new Vector3(0f, 0.2f, 0f), Quaternion.Euler(0f, p.y, 0f));
                         tileDict[tileCenter].grassTrans[i] = grassTrans;
-                        int index2 = Random.value <= 0.5f ? 0 : 1;
-                        Transform tree = buildingManager.Spawn(ornamentPrefab[index2], bpos + new Vector3(-21f, 0.5f, 0f));
+                        int treeIndex = Random.value <= 0.5f ? 0 : 1;
+                        Transform tree = buildingManager.Spawn(ornamentPrefab[treeIndex], bpos + new Vector3(-21f, 0.5f, 0f));
                         tileDict[tileCenter].treeTrans[i] = tree;
                     }
                 }
@@ -1304,8 +1304,7 @@ public class TileManager : Singleton<TileManager>
             return false;
         }
         bool result = false;
-        int n = activeSpecDict.Count;
-        if (n > 0)
+        if (activeSpecDict.Count > 0)
         {
             Vector3 curPos = Singleton<PlayerController>.Instance.character.position;
             if (!GameController.IsStageMode)
@@ -1440,13 +1439,13 @@ public class TileManager : Singleton<TileManager>
 
     /// <summary>
     /// Marks every building of the target's buildingType within 80 units of a point 20 units above
-    /// the target. 1 &lt;&lt; 9 limits the search to physics layer 9. maxTargetNum counts only for
+    /// the target, on the building layer only. maxTargetNum counts only for
     /// the two SpecId values named below; a count of zero drops the special and returns false.
     /// </summary>
     bool SetEndlessTarget(int targetID)
     {
         Vector3 sphereCenter = curTargetPosition + new Vector3(0f, 20f, 0f);
-        Collider[] neighbours = Physics.OverlapSphere(sphereCenter, 80f, 1 << 9);
+        Collider[] neighbours = Physics.OverlapSphere(sphereCenter, 80f, PlayerController.buildingLayerMask);
         if (neighbours.Length == 0)
         {
             RemoveSpecBuilding(curTargetIndex);
@@ -1481,7 +1480,7 @@ public class TileManager : Singleton<TileManager>
     bool SetStageTarget(int targetIndex, int targetID)
     {
         Vector3 sphereCenter = curTargetPosition + new Vector3(0f, 20f, 0f);
-        Collider[] neighbours = Physics.OverlapSphere(sphereCenter, 80f, 1 << 9);
+        Collider[] neighbours = Physics.OverlapSphere(sphereCenter, 80f, PlayerController.buildingLayerMask);
         if (neighbours.Length == 0)
         {
             RemoveSpecBuilding(curTargetIndex);

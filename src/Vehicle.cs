@@ -22,13 +22,13 @@ public class Vehicle : MonoBehaviour {
     public static int vehicleLayerMask = 1 << 11;               // layer value of vehicle
     public static int armyLayerMask = 1 << 16;                  // layer value of army
     public static int livingLayerMask = vehicleLayerMask | armyLayerMask;   // any living layer mask
-    public static int blockLayerMask = ((1 << 9) | (1 << 10)) | vehicleLayerMask;
+    public static int blockLayerMask = PlayerController.buildingOrnamentLayerMask | vehicleLayerMask;
     protected bool isHostile = false;
 
     protected Tile prevTile;
     protected Tile curTile;
-    protected int prevDirection = (int)Direction.FRONT;
-    protected int curDirection = (int)Direction.FRONT;
+    protected int prevDirection = Direction.FRONT;
+    protected int curDirection = Direction.FRONT;
     protected bool isCrashed = false;                   // if car was crashed by missile from player first time
     protected bool isTurning = false;                   // if vehicle is turning
     protected Vector3 headstockPos;                     // raycast source position of vehicle
@@ -49,8 +49,8 @@ public class Vehicle : MonoBehaviour {
         // 150 is the full tile size (twice tileOffset), so this rounds a world position to the
         // nearest tile index. For example, x = 220 gives 1.47, which rounds to column 1. Height is
         // ignored.
-        Vector2 buildingPos = new Vector2(Mathf.RoundToInt(pos.x / 150), Mathf.RoundToInt(pos.z / 150));
-        return TileManager.Instance.GetTile(buildingPos);
+        Vector2 tilePos = new Vector2(Mathf.RoundToInt(pos.x / TileManager.tileSize), Mathf.RoundToInt(pos.z / TileManager.tileSize));
+        return TileManager.Instance.GetTile(tilePos);
     }
 
     // get neighbour tile
@@ -61,18 +61,18 @@ public class Vehicle : MonoBehaviour {
         
         // The neighbour is found from the tile's own centre, so the rounding here always lands
         // exactly on its index.
-        Vector2 tilePos = new Vector2(Mathf.RoundToInt(curTile.position.x / 150), Mathf.RoundToInt(curTile.position.z / 150));
+        Vector2 tilePos = new Vector2(Mathf.RoundToInt(curTile.position.x / TileManager.tileSize), Mathf.RoundToInt(curTile.position.z / TileManager.tileSize));
         switch (direction) {
-            case (int)Direction.BACK:
+            case Direction.BACK:
                 tilePos.y--;
                 break;
-            case (int)Direction.RIGHT:
+            case Direction.RIGHT:
                 tilePos.x++;
                 break;
-            case (int)Direction.FRONT:
+            case Direction.FRONT:
                 tilePos.y++;
                 break;
-            case (int)Direction.LEFT:
+            case Direction.LEFT:
                 tilePos.x--;
                 break;
         }
@@ -89,17 +89,17 @@ public class Vehicle : MonoBehaviour {
         int index = 0;
 
         Quad<bool> tileTag = curTile.tileTag;
-        if (tileTag.x && curDirection != (int)Direction.FRONT) {
-            possibleDirections[index++] = (int)Direction.BACK;
+        if (tileTag.x && curDirection != Direction.FRONT) {
+            possibleDirections[index++] = Direction.BACK;
         }
-        if (tileTag.y && curDirection != (int)Direction.LEFT) {
-            possibleDirections[index++] = (int)Direction.RIGHT;
+        if (tileTag.y && curDirection != Direction.LEFT) {
+            possibleDirections[index++] = Direction.RIGHT;
         }
-        if (tileTag.z && curDirection != (int)Direction.BACK) {
-            possibleDirections[index++] = (int)Direction.FRONT;
+        if (tileTag.z && curDirection != Direction.BACK) {
+            possibleDirections[index++] = Direction.FRONT;
         }
-        if (tileTag.w && curDirection != (int)Direction.RIGHT) {
-            possibleDirections[index++] = (int)Direction.LEFT;
+        if (tileTag.w && curDirection != Direction.RIGHT) {
+            possibleDirections[index++] = Direction.LEFT;
         }
 
         // The upper bound of the int overload of Random.Range is exclusive, so only the filled
@@ -171,16 +171,16 @@ public class Vehicle : MonoBehaviour {
         // This is reached only when no side scored, meaning the tile has no open side.
         int index = 0;
         if (tileTag.x) {
-            directionTags[index++] = (int)Direction.BACK;
+            directionTags[index++] = Direction.BACK;
         }
         if (tileTag.y) {
-            directionTags[index++] = (int)Direction.RIGHT;
+            directionTags[index++] = Direction.RIGHT;
         }
         if (tileTag.z) {
-            directionTags[index++] = (int)Direction.FRONT;
+            directionTags[index++] = Direction.FRONT;
         }
         if (tileTag.w) {
-            directionTags[index++] = (int)Direction.LEFT;
+            directionTags[index++] = Direction.LEFT;
         }
 
         return directionTags[UnityEngine.Random.Range(0, index)];
@@ -192,7 +192,7 @@ public class Vehicle : MonoBehaviour {
         Vector3 direction = playerPos - startPos;
         float length = direction.magnitude;
         // Only layer 9 blocks the line of sight. Vehicles and other layers do not hide the player.
-        return !(Physics.Raycast(startPos, direction, length, 1 << 9));
+        return !(Physics.Raycast(startPos, direction, length, PlayerController.buildingLayerMask));
     }
 
     // Is building in front of vehicle
@@ -349,10 +349,10 @@ public class Vehicle : MonoBehaviour {
         bool isGiveWay = false;
 
         switch (curDirection) {
-            case (int)Direction.BACK:
+            case Direction.BACK:
                 targetPos = intersectionPos + new Vector3(-roadOffset, 0, -turnWidth);
                 targetRotation = 180;
-                if (prevDirection == (int)Direction.LEFT) {
+                if (prevDirection == Direction.LEFT) {
                     // Each give-way case is a left turn across the oncoming lane. Its control
                     // point sits at the crossing centre, which gives a wider arc. The other cases
                     // cut the corner near the inner lane point.
@@ -363,10 +363,10 @@ public class Vehicle : MonoBehaviour {
                 }
                 break;
 
-            case (int)Direction.RIGHT:
+            case Direction.RIGHT:
                 targetPos = intersectionPos + new Vector3(turnWidth, 0, -roadOffset);
                 targetRotation = 90;
-                if (prevDirection == (int)Direction.BACK) {
+                if (prevDirection == Direction.BACK) {
                     isGiveWay = true;
                     midPos = intersectionPos;
                 } else {
@@ -374,10 +374,10 @@ public class Vehicle : MonoBehaviour {
                 }
                 break;
 
-            case (int)Direction.FRONT:
+            case Direction.FRONT:
                 targetPos = intersectionPos + new Vector3(roadOffset, 0, turnWidth);
                 targetRotation = 0;
-                if (prevDirection == (int)Direction.RIGHT) {
+                if (prevDirection == Direction.RIGHT) {
                     isGiveWay = true;
                     midPos = intersectionPos;
                 } else {
@@ -385,11 +385,11 @@ public class Vehicle : MonoBehaviour {
                 }
                 break;
 
-            case (int)Direction.LEFT:
+            case Direction.LEFT:
                 targetPos = intersectionPos + new Vector3(-turnWidth, 0, roadOffset);
                 targetRotation = 270;
 
-                if (prevDirection == (int)Direction.FRONT) {
+                if (prevDirection == Direction.FRONT) {
                     isGiveWay = true;
                     midPos = intersectionPos;
                 } else {
@@ -471,24 +471,24 @@ public class Vehicle : MonoBehaviour {
         float rotation = 0;
 
         switch (direction) {
-            case (int)Direction.BACK:
+            case Direction.BACK:
                 // Each car is shifted roadOffset to the right of its heading into its lane,
                 // matching the lane points used in TurnVehicle.
                 offset = new Vector3(-roadOffset, 0, 0);
                 rotation = 180;
                 break;
 
-            case (int)Direction.RIGHT:
+            case Direction.RIGHT:
                 offset = new Vector3(0, 0, -roadOffset);
                 rotation = 90;
                 break;
 
-            case (int)Direction.FRONT:
+            case Direction.FRONT:
                 offset = new Vector3(roadOffset, 0, 0);
                 rotation = 0;
                 break;
 
-            case (int)Direction.LEFT:
+            case Direction.LEFT:
                 offset = new Vector3(0, 0, roadOffset);
                 rotation = 270;
                 break;
@@ -534,14 +534,12 @@ public class Vehicle : MonoBehaviour {
     public static Vector3 GetTargetPos(Vector3 playerPos) {
         // The target height depends only on the map, not on the player's actual y.
         playerPos.y = 0;
-        Vector3 targetPos = playerPos + new Vector3(0, missileHeight[GameController.current], 0);
-        return targetPos;
+        return playerPos + new Vector3(0, missileHeight[GameController.current], 0);
     }
 
     // get missile target position
     public static Vector3 GetTargetPos(Vector3 playerPos, float increase) {
         playerPos.y = 0;
-        Vector3 targetPos = playerPos + new Vector3(0, missileHeight[GameController.current] + increase, 0);
-        return targetPos;
+        return playerPos + new Vector3(0, missileHeight[GameController.current] + increase, 0);
     }
 }
