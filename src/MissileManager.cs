@@ -128,7 +128,7 @@ public class MissileManager : Singleton<MissileManager> {
 		}
 		else
 		{
-			tempMissile = Instantiate(missilePrefab[0]);
+			tempMissile = Instantiate(missilePrefab[0]) as Missile;
 			activeRocket.Add(tempMissile);
 			
 			tempTran = tempMissile.transform;
@@ -160,7 +160,7 @@ public class MissileManager : Singleton<MissileManager> {
 		}
 		else
 		{
-			tempMissile = Instantiate(missilePrefab[1]);
+			tempMissile = Instantiate(missilePrefab[1]) as Missile;
 			activeRocketTank.Add(tempMissile);
 			
 			tempTran = tempMissile.transform;
@@ -190,7 +190,7 @@ public class MissileManager : Singleton<MissileManager> {
 		}
 		else
 		{
-			tempMissile = Instantiate(missilePrefab[2]);
+			tempMissile = Instantiate(missilePrefab[2]) as Missile;
 			activeTank.Add(tempMissile);
 			
 			tempTran = tempMissile.transform;
@@ -221,7 +221,7 @@ public class MissileManager : Singleton<MissileManager> {
 		}
 		else
 		{
-			tempMissile = Instantiate(missilePrefab[3]);
+			tempMissile = Instantiate(missilePrefab[3]) as Missile;
 			activeFighter.Add(tempMissile);
 			
 			tempTran = tempMissile.transform;
@@ -251,7 +251,7 @@ public class MissileManager : Singleton<MissileManager> {
 		}
 		else
 		{
-			tempMissile = Instantiate(missilePrefab[4]);
+			tempMissile = Instantiate(missilePrefab[4]) as Missile;
 			activeTurret.Add(tempMissile);
 			
 			tempTran = tempMissile.transform;

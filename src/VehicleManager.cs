@@ -298,7 +298,7 @@ public partial class VehicleManager : Singleton<VehicleManager> {
           instance.gameObject.SetActive(true);
           inactiveNonHostile.RemoveAt(last);
         } else {
-          inst = Instantiate(nonHostilePrefab[index]);
+          inst = Instantiate(nonHostilePrefab[index]) as NonHostileVehicle;
           activeNonHostile.Add(inst);
           instance = inst.transform;
           instance.parent = vehicleRoot;
@@ -350,7 +350,7 @@ public partial class VehicleManager : Singleton<VehicleManager> {
               index = Random.Range(3, 5);
               break;
           }
-          inst = Instantiate(hostilePrefab[index]);
+          inst = Instantiate(hostilePrefab[index]) as HostileVehicle;
           activeHostile.Add(inst);
           instance = inst.transform;
           instance.parent = vehicleRoot;
@@ -456,7 +456,7 @@ public partial class VehicleManager : Singleton<VehicleManager> {
       instance.gameObject.SetActive(true);
       inactiveArmy.RemoveAt(last);
     } else {
-      inst = Instantiate(armyPrefab);
+      inst = Instantiate(armyPrefab) as Army;
       activeArmy.Add(inst);
       instance = inst.transform;
       instance.parent = vehicleRoot;
@@ -480,7 +480,7 @@ public partial class VehicleManager : Singleton<VehicleManager> {
       instance.gameObject.SetActive(true);
       inactiveDeadArmy.RemoveAt(last);
     } else {
-      instance = Instantiate(deadArmyPrefab);
+      instance = Instantiate(deadArmyPrefab) as Transform;
     }
     instance.parent = vehicleRoot;
     instance.position = pos;
@@ -509,7 +509,7 @@ public partial class VehicleManager : Singleton<VehicleManager> {
       instance.gameObject.SetActive(true);
       inactiveHelicopter.RemoveAt(last);
     } else {
-      inst = Instantiate(helicopterPrefab);
+      inst = Instantiate(helicopterPrefab) as Helicopter;
       activeHelicopter.Add(inst);
       instance = inst.transform;
       instance.parent = vehicleRoot;
@@ -537,7 +537,7 @@ public partial class VehicleManager : Singleton<VehicleManager> {
       instance.gameObject.SetActive(true);
       inactiveFighter.RemoveAt(last);
     } else {
-      inst = Instantiate(fighterPrefab);
+      inst = Instantiate(fighterPrefab) as Fighter;
       activeFighter.Add(inst);
       instance = inst.transform;
     }
