@@ -5,7 +5,7 @@ using MovementEffects;
 public class Building : MonoBehaviour
 {
     public delegate void CallbackOnFinished();
-    public event CallbackOnFinished callbackOnFinihsed;
+    public event CallbackOnFinished callbackOnFinished;
 
     private enum DestroyType
     {
@@ -792,7 +792,7 @@ public class Building : MonoBehaviour
                 // A non-single building is parked 150 below ground before the distance check, so
                 // only the horizontal distance to the target, 75 units at most, decides "within".
                 mTrans.position = new Vector3(pos.x, -150, pos.z);
-                if (callbackOnFinihsed != null) callbackOnFinihsed();
+                if (callbackOnFinished != null) callbackOnFinished();
 
                 if (Singleton<UIRadar>.Instance.IsThereTarget)
                 {
